@@ -53,8 +53,8 @@ public class PVPPlatformItem : MonoBehaviour
         _rayBoundsRectangle = new Rect(_boxCollider.bounds.min.x, _boxCollider.bounds.min.y, _boxCollider.bounds.size.x, _boxCollider.bounds.size.y);
 
 
-        Vector2 leftBottom = new Vector2(_rayBoundsRectangle.center.x, _rayBoundsRectangle.yMin + InStageEditorManager.instance.m_WaterDetect._obstacleHeightTolerance);
-        Vector2 top = new Vector2(_rayBoundsRectangle.center.x, _rayBoundsRectangle.yMax - InStageEditorManager.instance.m_WaterDetect._obstacleHeightTolerance);
+        Vector2 leftBottom = new Vector2(_rayBoundsRectangle.center.x, _rayBoundsRectangle.yMin + PVPDungeonBuilder.instance.m_WaterDetect._obstacleHeightTolerance);
+        Vector2 top = new Vector2(_rayBoundsRectangle.center.x, _rayBoundsRectangle.yMax - PVPDungeonBuilder.instance.m_WaterDetect._obstacleHeightTolerance);
         Vector2 left = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 right = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
@@ -73,10 +73,10 @@ public class PVPPlatformItem : MonoBehaviour
         // right, and it pairs with the left-end sprites. Likewise a hit below selects top sprites
         // and a hit above selects bottom ones. From the centre of a 1×1 collider, the 1.5 length
         // reaches 1 unit past the edge, across a whole adjacent tile of that size.
-        _leftHit = MMDebug.RayCast(y, 1f * Vector2.right, 1.5f, InStageEditorManager.instance.m_WaterDetect.m_LayerMask, Color.cyan, true);
-        _rightHit = MMDebug.RayCast(y, -1f * Vector2.right, 1.5f, InStageEditorManager.instance.m_WaterDetect.m_LayerMask, Color.cyan, true);
-        _bottomHit = MMDebug.RayCast(x, -Vector2.up, 1.5f, InStageEditorManager.instance.m_WaterDetect.m_LayerMask, Color.blue, true);
-        _topHit = MMDebug.RayCast(x, Vector2.up, 1.5f, InStageEditorManager.instance.m_WaterDetect.m_LayerMask, Color.green, true);
+        _leftHit = MMDebug.RayCast(y, 1f * Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_WaterDetect.m_LayerMask, Color.cyan, true);
+        _rightHit = MMDebug.RayCast(y, -1f * Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_WaterDetect.m_LayerMask, Color.cyan, true);
+        _bottomHit = MMDebug.RayCast(x, -Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_WaterDetect.m_LayerMask, Color.blue, true);
+        _topHit = MMDebug.RayCast(x, Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_WaterDetect.m_LayerMask, Color.green, true);
 
         // An unset hit has distance 0, so only a hit beyond the origin counts as a neighbour. With
         // no neighbour on any side, the sprite, face, particles and colour all stay as they were.
@@ -111,7 +111,7 @@ public class PVPPlatformItem : MonoBehaviour
                 // The chain tests four sides, then three, then two, then one, and the first match
                 // wins. A narrower test moved above a wider one would claim tiles that also have
                 // the extra neighbour.
-                m_Render.sprite = InStageEditorManager.instance.m_WaterDetect.m_MiddleMiddleSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_WaterDetect.m_MiddleMiddleSprite;
                 m_Face = StageEditorPlatformFace.MiddleMiddle;
 
                 // Particles stay on only where nothing sits above the tile, which means the
@@ -125,7 +125,7 @@ public class PVPPlatformItem : MonoBehaviour
             //上下左三面
             else if (_checkTop && _checkBottom && _checkLeft)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_WaterDetect.m_MiddleLeftSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_WaterDetect.m_MiddleLeftSprite;
                 m_Face = StageEditorPlatformFace.MiddleLeft;
 
                 var particles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
@@ -137,7 +137,7 @@ public class PVPPlatformItem : MonoBehaviour
             //上下右三面
             else if (_checkTop && _checkBottom && _checkRight)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_WaterDetect.m_MiddleRightSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_WaterDetect.m_MiddleRightSprite;
                 m_Face = StageEditorPlatformFace.MiddleRight;
 
                 var particles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
@@ -149,7 +149,7 @@ public class PVPPlatformItem : MonoBehaviour
             //上左右三面
             else if (_checkTop && _checkLeft && _checkRight)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_WaterDetect.m_BottomMiddleSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_WaterDetect.m_BottomMiddleSprite;
                 m_Face = StageEditorPlatformFace.BottomMiddle;
 
                 var particles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
@@ -161,7 +161,7 @@ public class PVPPlatformItem : MonoBehaviour
             //下左右三面
             else if (_checkBottom && _checkLeft && _checkRight)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_WaterDetect.m_TopMiddleSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_WaterDetect.m_TopMiddleSprite;
                 m_Face = StageEditorPlatformFace.TopMiddle;
 
                 var particles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
@@ -173,7 +173,7 @@ public class PVPPlatformItem : MonoBehaviour
             //左下角
             else if (_checkTop && _checkLeft)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_WaterDetect.m_BottomLeftSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_WaterDetect.m_BottomLeftSprite;
                 m_Face = StageEditorPlatformFace.BottomLeft;
 
                 var particles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
@@ -185,7 +185,7 @@ public class PVPPlatformItem : MonoBehaviour
             //右下角
             else if (_checkTop && _checkRight)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_WaterDetect.m_BottomRightSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_WaterDetect.m_BottomRightSprite;
                 m_Face = StageEditorPlatformFace.BottomRight;
                 var particles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
                 for (int i = 0; i < particles.Length; i++)
@@ -196,7 +196,7 @@ public class PVPPlatformItem : MonoBehaviour
             //左上角
             else if (_checkBottom && _checkLeft)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_WaterDetect.m_TopLeftSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_WaterDetect.m_TopLeftSprite;
                 m_Face = StageEditorPlatformFace.TopLeft;
                 var particles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
                 for (int i = 0; i < particles.Length; i++)
@@ -207,7 +207,7 @@ public class PVPPlatformItem : MonoBehaviour
             //右上角
             else if (_checkBottom && _checkRight)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_WaterDetect.m_TopRightSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_WaterDetect.m_TopRightSprite;
                 m_Face = StageEditorPlatformFace.TopRight;
                 var particles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
                 for (int i = 0; i < particles.Length; i++)
@@ -218,7 +218,7 @@ public class PVPPlatformItem : MonoBehaviour
             //顶部
             else if (_checkLeft && _checkRight)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_WaterDetect.m_TopMiddleSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_WaterDetect.m_TopMiddleSprite;
                 m_Face = StageEditorPlatformFace.TopMiddle;
                 var particles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
                 for (int i = 0; i < particles.Length; i++)
@@ -229,7 +229,7 @@ public class PVPPlatformItem : MonoBehaviour
             //左上角
             else if (_checkLeft)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_WaterDetect.m_TopLeftSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_WaterDetect.m_TopLeftSprite;
                 m_Face = StageEditorPlatformFace.TopLeft;
                 var particles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
                 for (int i = 0; i < particles.Length; i++)
@@ -240,7 +240,7 @@ public class PVPPlatformItem : MonoBehaviour
             //右上角
             else if (_checkRight)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_WaterDetect.m_TopRightSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_WaterDetect.m_TopRightSprite;
                 m_Face = StageEditorPlatformFace.TopRight;
                 var particles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
                 for (int i = 0; i < particles.Length; i++)
@@ -251,7 +251,7 @@ public class PVPPlatformItem : MonoBehaviour
             //底部
             else if (_checkTop)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_WaterDetect.m_BottomMiddleSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_WaterDetect.m_BottomMiddleSprite;
                 m_Face = StageEditorPlatformFace.BottomMiddle;
 
                 var particles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
@@ -264,7 +264,7 @@ public class PVPPlatformItem : MonoBehaviour
             {
                 // Reached only when the sole neighbour is below, so this is a top-surface tile and
                 // its particles show.
-                m_Render.sprite = InStageEditorManager.instance.m_WaterDetect.m_TopMiddleSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_WaterDetect.m_TopMiddleSprite;
                 m_Face = StageEditorPlatformFace.TopMiddle;
 
                 var particles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
@@ -289,8 +289,8 @@ public class PVPPlatformItem : MonoBehaviour
         _rayBoundsRectangle = new Rect(_boxCollider.bounds.min.x, _boxCollider.bounds.min.y, _boxCollider.bounds.size.x, _boxCollider.bounds.size.y);
 
 
-        Vector2 leftBottom = new Vector2(_rayBoundsRectangle.center.x, _rayBoundsRectangle.yMin + InStageEditorManager.instance.m_PlatformDetect._obstacleHeightTolerance);
-        Vector2 top = new Vector2(_rayBoundsRectangle.center.x, _rayBoundsRectangle.yMax - InStageEditorManager.instance.m_PlatformDetect._obstacleHeightTolerance);
+        Vector2 leftBottom = new Vector2(_rayBoundsRectangle.center.x, _rayBoundsRectangle.yMin + PVPDungeonBuilder.instance.m_PlatformDetect._obstacleHeightTolerance);
+        Vector2 top = new Vector2(_rayBoundsRectangle.center.x, _rayBoundsRectangle.yMax - PVPDungeonBuilder.instance.m_PlatformDetect._obstacleHeightTolerance);
         Vector2 left = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 right = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
@@ -305,10 +305,10 @@ public class PVPPlatformItem : MonoBehaviour
 
         // Same ray layout and sprite rules as the water pass, but with the platform detector's
         // mask, tolerance and sprites.
-        _leftHit = MMDebug.RayCast(y, 1f * Vector2.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
-        _rightHit = MMDebug.RayCast(y, -1f * Vector2.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
-        _bottomHit = MMDebug.RayCast(x, -Vector2.up, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
-        _topHit = MMDebug.RayCast(x, Vector2.up, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
+        _leftHit = MMDebug.RayCast(y, 1f * Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+        _rightHit = MMDebug.RayCast(y, -1f * Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+        _bottomHit = MMDebug.RayCast(x, -Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
+        _topHit = MMDebug.RayCast(x, Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
 
         if (_leftHit.distance > 0 || _rightHit.distance > 0 || _topHit.distance > 0 || _bottomHit.distance > 0)
         {
@@ -338,73 +338,73 @@ public class PVPPlatformItem : MonoBehaviour
             if (_checkTop && _checkBottom && _checkLeft && _checkRight)
             {
 
-                m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_MiddleMiddleSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_MiddleMiddleSprite;
                 m_Face = StageEditorPlatformFace.MiddleMiddle;
             }
             //上下左三面
             else if (_checkTop && _checkBottom && _checkLeft)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_MiddleLeftSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_MiddleLeftSprite;
                 m_Face = StageEditorPlatformFace.MiddleLeft;
             }
             //上下右三面
             else if (_checkTop && _checkBottom && _checkRight)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_MiddleRightSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_MiddleRightSprite;
                 m_Face = StageEditorPlatformFace.MiddleRight;
             }
             //上左右三面
             else if (_checkTop && _checkLeft && _checkRight)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_BottomMiddleSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_BottomMiddleSprite;
                 m_Face = StageEditorPlatformFace.BottomMiddle;
             }
             //下左右三面
             else if (_checkBottom && _checkLeft && _checkRight)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_TopMiddleSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_TopMiddleSprite;
                 m_Face = StageEditorPlatformFace.TopMiddle;
             }
             //左下角
             else if (_checkTop && _checkLeft)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_BottomLeftSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_BottomLeftSprite;
                 m_Face = StageEditorPlatformFace.BottomLeft;
             }
             //右下角
             else if (_checkTop && _checkRight)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_BottomRightSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_BottomRightSprite;
                 m_Face = StageEditorPlatformFace.BottomRight;
             }
             //左上角
             else if (_checkBottom && _checkLeft)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_TopLeftSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_TopLeftSprite;
                 m_Face = StageEditorPlatformFace.TopLeft;
             }
             //右上角
             else if (_checkBottom && _checkRight)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_TopRightSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_TopRightSprite;
                 m_Face = StageEditorPlatformFace.TopRight;
             }
             //顶部
             else if (_checkLeft && _checkRight)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_TopMiddleSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_TopMiddleSprite;
                 m_Face = StageEditorPlatformFace.TopMiddle;
             }
             //左上角
             else if (_checkLeft)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_TopLeftSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_TopLeftSprite;
                 m_Face = StageEditorPlatformFace.TopLeft;
             }
             //右上角
             else if (_checkRight)
             {
-                m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_TopRightSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_TopRightSprite;
                 m_Face = StageEditorPlatformFace.TopRight;
             }
             //底部
@@ -412,13 +412,13 @@ public class PVPPlatformItem : MonoBehaviour
             {
                 // Only a neighbour above. ConfirmingPlatformFace may turn this into a bottom
                 // corner.
-                m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_BottomMiddleSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_BottomMiddleSprite;
                 m_Face = StageEditorPlatformFace.BottomMiddle;
             }
             else
             {
                 // Only a neighbour below. ConfirmingPlatformFace may turn this into a top corner.
-                m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_TopMiddleSprite;
+                m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_TopMiddleSprite;
                 m_Face = StageEditorPlatformFace.TopMiddle;
             }
 
@@ -440,8 +440,8 @@ public class PVPPlatformItem : MonoBehaviour
     void ConfirmingPlatformFace()
     {
         _rayBoundsRectangle = new Rect(_boxCollider.bounds.min.x, _boxCollider.bounds.min.y, _boxCollider.bounds.size.x, _boxCollider.bounds.size.y);
-        Vector2 leftBottom = new Vector2(_rayBoundsRectangle.center.x, _rayBoundsRectangle.yMin + InStageEditorManager.instance.m_PlatformDetect._obstacleHeightTolerance);
-        Vector2 top = new Vector2(_rayBoundsRectangle.center.x, _rayBoundsRectangle.yMax - InStageEditorManager.instance.m_PlatformDetect._obstacleHeightTolerance);
+        Vector2 leftBottom = new Vector2(_rayBoundsRectangle.center.x, _rayBoundsRectangle.yMin + PVPDungeonBuilder.instance.m_PlatformDetect._obstacleHeightTolerance);
+        Vector2 top = new Vector2(_rayBoundsRectangle.center.x, _rayBoundsRectangle.yMax - PVPDungeonBuilder.instance.m_PlatformDetect._obstacleHeightTolerance);
         Vector2 left = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 right = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
@@ -453,10 +453,10 @@ public class PVPPlatformItem : MonoBehaviour
         Vector2 x = Vector2.Lerp(left, right, 0.5f);
         Vector2 y = Vector2.Lerp(leftBottom, top, 0.5f);
 
-        _leftHit = MMDebug.RayCast(y, 1f * Vector2.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
-        _rightHit = MMDebug.RayCast(y, -1f * Vector2.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
-        _bottomHit = MMDebug.RayCast(x, -Vector2.up, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
-        _topHit = MMDebug.RayCast(x, Vector2.up, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
+        _leftHit = MMDebug.RayCast(y, 1f * Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+        _rightHit = MMDebug.RayCast(y, -1f * Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+        _bottomHit = MMDebug.RayCast(x, -Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
+        _topHit = MMDebug.RayCast(x, Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
 
         if (_leftHit.distance > 0 || _rightHit.distance > 0 || _topHit.distance > 0 || _bottomHit.distance > 0)
         {
@@ -492,12 +492,12 @@ public class PVPPlatformItem : MonoBehaviour
                 PVPPlatformItem _platform = _bottomHit.collider.gameObject.GetComponent<PVPPlatformItem>();
                 if (_platform.m_Face == StageEditorPlatformFace.MiddleLeft || _platform.m_Face == StageEditorPlatformFace.BottomLeft)
                 {
-                    m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_TopLeftSprite;
+                    m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_TopLeftSprite;
                     m_Face = StageEditorPlatformFace.TopLeft;
                 }
                 else if (_platform.m_Face == StageEditorPlatformFace.MiddleRight || _platform.m_Face == StageEditorPlatformFace.BottomRight)
                 {
-                    m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_TopRightSprite;
+                    m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_TopRightSprite;
                     m_Face = StageEditorPlatformFace.TopRight;
                 }
             }
@@ -508,12 +508,12 @@ public class PVPPlatformItem : MonoBehaviour
                 PVPPlatformItem _platform = _topHit.collider.gameObject.GetComponent<PVPPlatformItem>();
                 if (_platform.m_Face == StageEditorPlatformFace.MiddleLeft || _platform.m_Face == StageEditorPlatformFace.TopLeft)
                 {
-                    m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_BottomLeftSprite;
+                    m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_BottomLeftSprite;
                     m_Face = StageEditorPlatformFace.BottomLeft;
                 }
                 else if (_platform.m_Face == StageEditorPlatformFace.MiddleRight || _platform.m_Face == StageEditorPlatformFace.TopRight)
                 {
-                    m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_BottomRightSprite;
+                    m_Render.sprite = PVPDungeonBuilder.instance.m_PlatformDetect.m_BottomRightSprite;
                     m_Face = StageEditorPlatformFace.BottomRight;
                 }
 

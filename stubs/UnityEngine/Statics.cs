@@ -1,0 +1,57 @@
+// Part of the stand-in for the Unity engine (UnityEngine): Time, Debug, Application and Screen.
+using System;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        internal const float Step = 1f / 60f;
+        internal static double s_Time, s_Unscaled;
+        static float s_TimeScale = 1f;
+
+        public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value < 0f ? 0f : value; } }
+        public static float deltaTime { get { return Step * s_TimeScale; } }
+        public static float unscaledDeltaTime { get { return Step; } }
+        public static float fixedDeltaTime = Step;
+        public static float time { get { return (float)s_Time; } }
+        public static float unscaledTime { get { return (float)s_Unscaled; } }
+        public static int frameCount { get; internal set; }
+
+        internal static void Advance()
+        {
+            frameCount++;
+            s_Time += Step * (double)s_TimeScale;
+            s_Unscaled += Step;
+        }
+
+        internal static void ResetState()
+        {
+            s_Time = s_Unscaled = 0;
+            s_TimeScale = 1f;
+            fixedDeltaTime = Step;
+            frameCount = 0;
+        }
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message) { EngineHost.Log(Str(message)); }
+        public static void LogWarning(object message) { EngineHost.Log("[warning] " + Str(message)); }
+        public static void LogError(object message) { EngineHost.Log("[error] " + Str(message)); }
+        static string Str(object o) { return o == null ? "Null" : o.ToString(); }
+    }
+
+    public static class Application
+    {
+        public static int targetFrameRate = -1;
+        public static bool isEditor { get { return false; } }
+        public static string persistentDataPath { get { return PlayerPrefs.FolderPath; } }
+        public static void Quit() { EngineHost.QuitRequested = true; }
+    }
+
+    public static class Screen
+    {
+        public static int width { get { return 1280; } }
+        public static int height { get { return 720; } }
+    }
+}
