@@ -123,6 +123,8 @@ namespace Example
             if (t == typeof(double)) return double.Parse(s, Inv);
             if (t == typeof(bool)) return bool.Parse(s);
             if (t.IsEnum) return Enum.Parse(t, s, true);
+            if (t == typeof(GameObject)) return FindObject(s);
+            if (typeof(Component).IsAssignableFrom(t)) return FindObject(s).GetComponent(t);
             if (t == typeof(Color)) return typeof(Color).GetProperty(s.ToLowerInvariant(), BindingFlags.Static | BindingFlags.Public).GetValue(null);
             throw new Exception("can't pass a " + t.Name);
         }
@@ -284,16 +286,18 @@ namespace Example
             return sb.ToString();
         }
 
-        static string Format(object v)
+        static string Format(object v) { return Format(v, 0); }
+
+        static string Format(object v, int depth)
         {
             if (v == null) return "null";
             if (v is UnityEngine.Object o) return o == null ? "null (destroyed)" : o.name + " (" + o.GetType().Name + ")";
             if (v is string s) return "\"" + s + "\"";
             if (v is float fl) return fl.ToString("0.###", Inv);
             if (v is Color c) return Col(c);
-            if (v is IEnumerable e) return "[" + string.Join(", ", e.Cast<object>().Take(20).Select(Format)) + "]";
-            if (v.GetType().IsClass && v.GetType().IsDefined(typeof(SerializableAttribute), false))
-                return "{" + string.Join(", ", v.GetType().GetFields().Select(f => f.Name + "=" + Format(f.GetValue(v)))) + "}";
+            if (v is IEnumerable e) return "[" + string.Join(", ", e.Cast<object>().Take(20).Select(x => Format(x, depth + 1))) + "]";
+            if (v.GetType().IsClass && depth < 3 && v.GetType().Assembly != typeof(object).Assembly)
+                return "{" + string.Join(", ", v.GetType().GetFields().Select(f => f.Name + "=" + Format(f.GetValue(v), depth + 1))) + "}";
             return System.Convert.ToString(v, Inv);
         }
     }

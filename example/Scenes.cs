@@ -129,7 +129,10 @@ namespace Example
                 Lalet l = lalet.AddComponent<Lalet>();
                 l.circleCol = lalet.AddComponent<CircleCollider2D>();
                 l.circleCol.isTrigger = true;
-                l.circleCol.radius = 0.5f;
+                l.circleCol.radius = 1.5f;
+                BoxCollider2D body = lalet.AddComponent<BoxCollider2D>();
+                body.size = new Vector2(0.5f, 0.5f);
+                body.isTrigger = true;
                 l.followScript = lalet.AddComponent<AIFollower>();
                 l.followScript.enabled = false;
                 l.laletController = lalet.AddComponent<CorgiController>();

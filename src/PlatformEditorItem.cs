@@ -948,7 +948,7 @@ public class PlatformEditorItem : MonoBehaviour
 
                 if (!InStageEditorManager.instance.SelectedObjectItem.m_CanChangeColor)
                 {
-                    InStageEditorManager.instance.SelectedObject.color = new Color(tempColor.r, tempColor.g, tempColor.a, 0.85f);
+                    InStageEditorManager.instance.SelectedObject.color = new Color(tempColor.r, tempColor.g, tempColor.b, 0.85f);
                 }
             }
             else if (InStageEditorManager.instance.SelectedObject.sortingLayerName == "UI")
@@ -957,7 +957,7 @@ public class PlatformEditorItem : MonoBehaviour
 
                 if (!InStageEditorManager.instance.SelectedObjectItem.m_CanChangeColor)
                 {
-                    InStageEditorManager.instance.SelectedObject.color = new Color(tempColor.r, tempColor.g, tempColor.a, 0.85f);
+                    InStageEditorManager.instance.SelectedObject.color = new Color(tempColor.r, tempColor.g, tempColor.b, 0.85f);
                 }
             }
             else

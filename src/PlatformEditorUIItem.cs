@@ -28,7 +28,7 @@ public class PlatformEditorUIItem : MonoBehaviour, IBeginDragHandler, IDragHandl
             if (InStageEditorManager.instance.SelectedObject != null) {
                 if (InStageEditorManager.instance.SelectedObject.sortingLayerName == "Light" || InStageEditorManager.instance.SelectedObject.sortingLayerName == "UI") {
                     Color colori = InStageEditorManager.instance.SelectedObject.color;
-                    InStageEditorManager.instance.SelectedObject.color = new Color(colori.r, colori.g, colori.a, 0.85f);
+                    InStageEditorManager.instance.SelectedObject.color = new Color(colori.r, colori.g, colori.b, 0.85f);
                 }
                 else {
                     Color colori = InStageEditorManager.instance.SelectedObject.color;

@@ -9,7 +9,7 @@ namespace Steamworks
     {
         internal static string s_Persona;
 
-        public static bool Running { get { return s_Persona != null; } }
+        internal static bool Running { get { return s_Persona != null; } }
 
         // True only when a signed-in persona is given, as if the Steam client were running.
         public static bool Init()
@@ -84,12 +84,6 @@ namespace Steamworks
             if (!SteamAPI.Running) return false;
             s_Stats[name] = value;
             return true;
-        }
-
-        public static bool GetAchievement(string name, out bool achieved)
-        {
-            achieved = SteamAPI.Running && s_Achievements.Contains(name);
-            return SteamAPI.Running;
         }
 
         public static bool SetAchievement(string name)
