@@ -115,7 +115,7 @@ namespace Example
             else if (kind == "Dungeon")
             {
                 Cam.gameObject.AddComponent<CameraController>();
-                SpriteRenderer top = Sprite2D("LadderTop", new Vector3(-3, 1.75f, 0), new Vector2(1, 0.5f));
+                SpriteRenderer top = Sprite2D("LadderTop", new Vector3(-3, 1.25f, 0), new Vector2(1, 0.5f));
                 top.GetComponent<BoxCollider2D>().isTrigger = true;
                 top.gameObject.AddComponent<LadderTop>();
                 SpriteRenderer ladder = Sprite2D("Ladder", new Vector3(-3, 0, 0), new Vector2(1, 3));
@@ -170,6 +170,8 @@ namespace Example
 
         static InStageEditorManager Editor(BuildsTarget target)
         {
+            // Pieces sit at z -10 and dragging snaps z too (to -10.24 on a 1.28 grid): the camera stays behind them.
+            Cam.transform.position = new Vector3(0, 0, -20);
             GameObject go = Go("InStageEditorManager");
             InStageEditorManager ed = go.AddComponent<InStageEditorManager>();
             ed.m_BuildTarget = target;

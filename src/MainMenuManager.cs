@@ -296,7 +296,7 @@ public class MainMenuManager : MonoBehaviour {
 
     IEnumerator UpdateNameToServer() {
         yield return new WaitForSeconds(0.2f);
-        if (SteamManager.Initialized) {
+        {
             string url = bw_GameManager.instance.m_Domain + "action=updateUserName";
 
             WWWForm form = new WWWForm();

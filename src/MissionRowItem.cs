@@ -48,7 +48,7 @@ public class MissionRowItem : MonoBehaviour {
 			m_ClaimBtn.interactable = false;
 		}
 		//On Mission complete button show
-		if(data.m_Completed){
+		if(data.m_Completed && !data.m_Claimed){
 			m_ClaimBtn.gameObject.SetActive(true);
 			m_ProgressPanel.SetActive(false);
 		}

@@ -33,7 +33,7 @@ public class PlatformEditorUIItem : MonoBehaviour, IBeginDragHandler, IDragHandl
                 else {
                     Color colori = InStageEditorManager.instance.SelectedObject.color;
                     if (InStageEditorManager.instance.SelectedObjectItem.m_CanChangeColor) {
-                        InStageEditorManager.instance.SelectedObject.color = new Color(colori.r, colori.g, colori.a, 1f);
+                        InStageEditorManager.instance.SelectedObject.color = new Color(colori.r, colori.g, colori.b, 1f);
                     }
                     else {
                         InStageEditorManager.instance.SelectedObject.color = new Color(1f, 1f, 1f, 1f);

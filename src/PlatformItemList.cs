@@ -58,6 +58,12 @@ public class PlatformItemList {
 				handlesUI.UIToHide[h] = handle;
 			}
 		}
+		if (group == PlatformGroup.Water) {
+			GameObject face = new GameObject("Face");
+			face.transform.SetParent(editorObj.transform, false);
+			face.AddComponent<SpriteRenderer>().sprite = sprite;
+			Particles(editorObj.transform);
+		}
 		item.m_Prefab = editorObj;
 
 		GameObject pvpObj = Piece(id + "PVP", layer, sprite, m_Holder.transform);
@@ -74,6 +80,9 @@ public class PlatformItemList {
 				pvpHandles.m_Handles.Add(handle.transform);
 			}
 		}
+		if (group == PlatformGroup.Water) {
+			Particles(pvpObj.transform);
+		}
 		item.m_PVPPrefab = pvpObj;
 
 		if (group == PlatformGroup.Trap || group == PlatformGroup.TrapFreeMove) {
@@ -89,6 +98,16 @@ public class PlatformItemList {
 		}
 
 		m_Items.Add(item);
+	}
+
+	/// <summary>
+	/// The surface particles that water faces switch on and off (RefreshWaterFace; the editor's also
+	/// sets the sprite of a second renderer, the Face child).
+	/// </summary>
+	static void Particles(Transform parent) {
+		GameObject obj = new GameObject("Particles");
+		obj.transform.SetParent(parent, false);
+		obj.AddComponent<ParticleSystem>();
 	}
 
 	/// <summary>

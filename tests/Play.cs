@@ -78,8 +78,7 @@ namespace Tests
 
         public static bool Active(string objectName)
         {
-            GameObject g = Commands.FindObject(objectName);
-            return g != null && g.activeInHierarchy;
+            return EngineHost.ActiveComponents<Transform>().Any(t => t.gameObject.name == objectName);
         }
 
         public static bool Logged(string part)
