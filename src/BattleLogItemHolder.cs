@@ -1,3 +1,5 @@
+using UnityEngine;
+
 [System.Serializable]
 public class BattleLogItemHolder {
 	public int m_AttackStar;

@@ -28,11 +28,18 @@ public class PlatformItemList {
 		return m_Items;
 	}
 
+	// Missing art: a blank square sprite of that many pixels, at 100 pixels a unit.
+	static Sprite BlankSprite(string name, int pixels) {
+		Sprite sprite = Sprite.Create(new Texture2D(pixels, pixels), new Rect(0, 0, pixels, pixels), new Vector2(0.5f, 0.5f), 100f);
+		sprite.name = name;
+		return sprite;
+	}
+
 	static void Add(string id, PlatformGroup group) {
 		int index = m_Items.Count;
 		int layer = LayerMask.NameToLayer(group == PlatformGroup.TrapFreeMove ? "Trap" : group.ToString());
 		bool hasHandles = id == "TMovingPlatform";
-		Sprite sprite = Sprite.Blank(id, 1.28f);
+		Sprite sprite = BlankSprite(id, 128);
 
 		PlatformItem item = new PlatformItem();
 		item.m_ID = id;
@@ -51,7 +58,7 @@ public class PlatformItemList {
 			StageEditorItemUI handlesUI = editorObj.AddComponent<StageEditorItemUI>();
 			handlesUI.UIToHide = new GameObject[2];
 			for (int h = 0; h < 2; h++) {
-				GameObject handle = Piece("Handle", layer, Sprite.Blank("Handle", 0.64f), editorObj.transform);
+				GameObject handle = Piece("Handle", layer, BlankSprite("Handle", 64), editorObj.transform);
 				handle.transform.localPosition = new Vector3(h == 0 ? -2.56f : 2.56f, 0f, 0f);
 				handle.AddComponent<StageEditorItemHandles>().IsRight = h == 1;
 				editorItem.m_Handles.Add(handle.transform);

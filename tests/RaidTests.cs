@@ -481,10 +481,8 @@ namespace Tests
 
             Play.Run("move Player -2.8 0");
             Assert.True(st.LadderColliding);
-            st.LadderClimbing = true;
-            st.CanMoveFreely = false;
-            c.CollisionsOff();
-            Play.Run("wait 0.05");
+            Play.Run("key UpArrow", "wait 0.05");
+            Assert.False(st.CanMoveFreely || c.CollisionsActive);
             Assert.Equal(-3f, ch.transform.position.x, 3);
             Assert.True(st.LadderClimbing);
             Play.Run("move Player -3 1.8", "wait 0.05");

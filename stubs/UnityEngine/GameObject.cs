@@ -19,10 +19,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, typeof(Transform), true) { }
-        public GameObject(string name, params Type[] components) : this(name, HasRect(components) ? typeof(RectTransform) : typeof(Transform), true)
-        {
-            foreach (Type t in components) if (t != typeof(Transform) && t != typeof(RectTransform)) AddComponent(t);
-        }
 
         internal GameObject(string name, Type transformType, bool register)
         {
@@ -32,8 +28,6 @@ namespace UnityEngine
             m_Components.Add(m_Transform);
             if (register) EngineHost.Register(this);
         }
-
-        static bool HasRect(Type[] types) { return Array.IndexOf(types, typeof(RectTransform)) >= 0; }
 
         public GameObject gameObject { get { return this; } }
         public Transform transform { get { return m_Transform; } }

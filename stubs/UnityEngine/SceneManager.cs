@@ -58,7 +58,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
         /// <summary>The scene is loaded at the end of the frame; the operation is done from then on.</summary>

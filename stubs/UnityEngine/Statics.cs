@@ -6,29 +6,24 @@ namespace UnityEngine
     public static class Time
     {
         internal const float Step = 1f / 60f;
-        internal static double s_Time, s_Unscaled;
+        internal static double s_Time;
         static float s_TimeScale = 1f;
 
         public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value < 0f ? 0f : value; } }
         public static float deltaTime { get { return Step * s_TimeScale; } }
-        public static float unscaledDeltaTime { get { return Step; } }
-        public static float fixedDeltaTime = Step;
         public static float time { get { return (float)s_Time; } }
-        public static float unscaledTime { get { return (float)s_Unscaled; } }
         public static int frameCount { get; internal set; }
 
         internal static void Advance()
         {
             frameCount++;
             s_Time += Step * (double)s_TimeScale;
-            s_Unscaled += Step;
         }
 
         internal static void ResetState()
         {
-            s_Time = s_Unscaled = 0;
+            s_Time = 0;
             s_TimeScale = 1f;
-            fixedDeltaTime = Step;
             frameCount = 0;
         }
     }
@@ -36,8 +31,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { EngineHost.Log(Str(message)); }
-        public static void LogWarning(object message) { EngineHost.Log("[warning] " + Str(message)); }
-        public static void LogError(object message) { EngineHost.Log("[error] " + Str(message)); }
         static string Str(object o) { return o == null ? "Null" : o.ToString(); }
     }
 

@@ -43,6 +43,17 @@ namespace MoreMountains.CorgiEngine
             _initialHealth = Health;
         }
 
+        // The kit's climb start: the up key at a ladder starts climbing, collisions off (the Ladder script ends it).
+        protected virtual void Update()
+        {
+            if (_state.LadderColliding && !_state.LadderClimbing && Input.GetKeyDown(KeyCode.UpArrow))
+            {
+                _state.LadderClimbing = true;
+                _state.CanMoveFreely = false;
+                if (_controller != null) _controller.CollisionsOff();
+            }
+        }
+
         public virtual void TakeDamage(int damage, GameObject instigator)
         {
             if (cantTakeDamage || _state.IsDead) return;
