@@ -291,6 +291,7 @@ namespace Example
         static string Format(object v, int depth)
         {
             if (v == null) return "null";
+            if (v is UnityEngine.Audio.AudioMixer mixer) return mixer == null ? "null (destroyed)" : mixer.ToString();
             if (v is UnityEngine.Object o) return o == null ? "null (destroyed)" : o.name + " (" + o.GetType().Name + ")";
             if (v is string s) return "\"" + s + "\"";
             if (v is float fl) return fl.ToString("0.###", Inv);

@@ -35,5 +35,11 @@ namespace UnityEngine.Audio
 
         public bool SetFloat(string name, float value) { m_Values[name] = value; return true; }
         public bool GetFloat(string name, out float value) { return m_Values.TryGetValue(name, out value); }
+
+        // What the host shows of it: its name and the values kept.
+        public override string ToString()
+        {
+            return name + " (AudioMixer " + string.Join(", ", System.Linq.Enumerable.Select(m_Values, v => v.Key + "=" + v.Value)) + ")";
+        }
     }
 }
