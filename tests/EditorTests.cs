@@ -33,7 +33,6 @@ public class EditorTests {
     Assert.True(all.Any(p => p.Id.ToString() == Play.Data.GetUserID()), "me=" + Play.Data.GetUserID() + " players=" + string.Join(",", all.Select(p => p.Id)) + Play.Log);
     return all.Single(p => p.Id.ToString() == Play.Data.GetUserID());
   }
-  static bool Shown(string name) { return EngineHost.ActiveComponents<Transform>().Any(t => t.gameObject.name == name); }
   static void Call(string m) { Play.Run("call " + m); }
   static void Player() { Play.Fresh(); Play.Start(); Play.Data.SetMenuTutorialComplete(); Play.Scene("UIScene", 2); }
   static void EditPlayerDungeon() { Player(); Play.Run("call InStageEditorManager.TryEditDungeon", "wait 1.5"); }
@@ -55,11 +54,11 @@ public class EditorTests {
     Assert.Equal(0, Me().Gold);
     Call("TrapShopItem#2.Selectitem");
     Call("MainMenuManager.m_BuyTrap");
-    Assert.True(Shown("m_NotEnoughCoinPanel"));
+    Assert.True(Play.Active("m_NotEnoughCoinPanel"));
     Assert.Equal("2 GEMS", Play.Text("m_NotEnoughCoinButton"));
     Assert.Equal(3, Play.Data.getAvailableTrap("TMovingPlatform"));
     Call("MainMenuManager.m_BuyTrapWithGem");
-    Assert.False(Shown("m_NotEnoughCoinPanel"));
+    Assert.False(Play.Active("m_NotEnoughCoinPanel"));
     Assert.Equal(18, Play.Data.GetGems());
     Assert.Equal(4, Play.Data.getAvailableTrap("TMovingPlatform"));
     Assert.Equal("4", Play.Text("Shop_TMovingPlatform/m_Amount"));
@@ -110,7 +109,7 @@ public class EditorTests {
 
     Play.Run("click 0 0");
     Assert.Same(tile, Ed.SelectedObjectItem);
-    Assert.True(Shown("m_ControllerDelete"));
+    Assert.True(Play.Active("m_ControllerDelete"));
     Drag(0, 0, 1.0f, 0.6f);
     Assert.Equal(1.28f, tile.transform.position.x, 3);
     Assert.Equal(0f, tile.transform.position.y, 3);
@@ -135,7 +134,7 @@ public class EditorTests {
     Assert.Equal("CHANCE 2 OF 2", Play.Text("m_PlayerDungeonTextTest"));
     Assert.DoesNotContain("Platform777", Me().DungeonData);
     Play.Run("call InStageEditorManager.TestComplete", "wait 3");
-    Assert.False(Shown("m_PlayerDungeonTestChancePanel"));
+    Assert.False(Play.Active("m_PlayerDungeonTestChancePanel"));
     CustomStageData pub = Sem.GetPlayerPublishedData();
     Assert.Equal(16, pub.m_PlatformData.Count);
     CustomStagePlatformData saved = pub.m_PlatformData.Single(d => Mathf.Abs(d.m_PositionX - 1.28f) < 0.01f && Mathf.Abs(d.m_positionY) < 0.01f);
@@ -158,7 +157,7 @@ public class EditorTests {
     Assert.Equal(13, Pieces().Count);
     Assert.Null(At(0, 0));
     Assert.Equal(GameMode.PlayMode, Ed.m_GameMode);
-    Assert.False(Shown("m_EditDungeonControls"));
+    Assert.False(Play.Active("m_EditDungeonControls"));
     Assert.Equal(published, PlayerPrefs.GetString("PlayerDungeonPublished"));
     Assert.Equal(13, Sem.GetPlayerUnpublishedData().m_PlatformData.Count);
     Assert.True(Play.NoExceptions(), Play.Log.ToString());
@@ -166,12 +165,12 @@ public class EditorTests {
 
   [Fact] public void Job13_CustomStageNewSaveAutosaveLoad() {
     StageEditor();
-    Assert.True(Shown("StartScreenNoDataPanel"));
+    Assert.True(Play.Active("StartScreenNoDataPanel"));
     Play.Run("call InStageEditorManager.OpenStartChangeStageNamePanel");
-    Assert.True(Shown("ChangeCustomStageNamePanel"));
+    Assert.True(Play.Active("ChangeCustomStageNamePanel"));
     Play.Run("call InStageEditorManager.ChangeCustomStageName Cave", "call InStageEditorManager.CreateNewCustomStage");
     Assert.Equal("Cave", Play.Text("m_StageNameLbl"));
-    Assert.False(Shown("ChangeCustomStageNamePanel"));
+    Assert.False(Play.Active("ChangeCustomStageNamePanel"));
     Drop("Platform", 0f, 0f);
     Call("InStageEditorManager.SaveCustomData");
     CustomStageData saved = Sem.LoadCustomStage("Stage1");
@@ -184,13 +183,13 @@ public class EditorTests {
     Assert.Equal(2, Sem.LoadCustomStage("Stage1").m_PlatformData.Count);
 
     Play.Scene("StageEditor");
-    Assert.True(Shown("StartScreenHasDataPanel"));
+    Assert.True(Play.Active("StartScreenHasDataPanel"));
     Call("InStageEditorManager.OpenCustomStageLoadPanel");
     Assert.Equal("Cave", Play.Get<StageEditorLoadStagebtn>().m_StageNameLbl.text);
     Call("StageEditorLoadStagebtn.LoadData");
     Play.Run("wait 0.5");
     Assert.Equal("Cave", Play.Text("m_StageNameLbl"));
-    Assert.False(Shown("StartScreenLoadDataPanel"));
+    Assert.False(Play.Active("StartScreenLoadDataPanel"));
     Assert.NotNull(At(0, 0));
     Assert.Equal("Water", Sem.GetPlatformByIndex(At(2.56f, 0).m_PlatformIndex).m_ID);
     Assert.True(Play.NoExceptions(), Play.Log.ToString());
@@ -350,15 +349,15 @@ public class EditorTests {
     Call("MainMenuManager.m_BuyTrap");
     Assert.Equal("1 GEMS", Play.Text("m_NotEnoughCoinButton"));
     Call("MainMenuManager.m_BuyTrapWithGem");
-    Assert.True(Shown("m_NotEnoughGems"));
-    Assert.False(Shown("m_NotEnoughCoinPanel"));
+    Assert.True(Play.Active("m_NotEnoughGems"));
+    Assert.False(Play.Active("m_NotEnoughCoinPanel"));
     Assert.Equal(3, Play.Data.getAvailableTrap("TPlatformFalling"));
     Assert.Equal(1000, Play.Data.GetGolds());
     for (int i = 0; i < 3; i++) Play.Data.removeAvailableTrap("TFly");
     int count = Pieces().Count;
     Play.Run("uidrag " + Ui("TFly") + " 0 0");
     Assert.Equal(count, Pieces().Count);
-    Assert.True(Shown("m_DontHaveTrap"));
+    Assert.True(Play.Active("m_DontHaveTrap"));
     Assert.Equal(0, Play.Data.getAvailableTrap("TFly"));
   }
 }}

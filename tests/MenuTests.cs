@@ -25,7 +25,6 @@ public class MenuTests {
   static string Me { get { return Play.Data.GetUserID(); } }
   static GameServer.Player Player(string id) { return Play.Server.Players.Single(p => p.Id.ToString() == id); }
   static string Scene { get { return SceneManager.GetActiveScene().name; } }
-  static bool On(string name) { try { return Play.Active(name); } catch (Exception) { return false; } }
   static int Rows<T>() where T : Component { return EngineHost.ActiveComponents<T>().Count; }
 
   // Another player with a published dungeon (a copy of ours).
@@ -80,7 +79,7 @@ public class MenuTests {
     Assert.Equal("4", Play.Text("m_KeyLbl"));
     Assert.Equal("1", Play.Text("m_PlayerLevelLbl"));
     Assert.Equal(0.5f, Play.Get<MainMenuUI>().m_XPBar.fillAmount, 3);
-    Assert.True(On("m_NameChangePanel"));
+    Assert.True(Play.Active("m_NameChangePanel"));
     Assert.Equal(0, Rows<BattleLogItems>());
     Assert.True(Play.NoExceptions(), Play.Log.ToString());
   }
@@ -90,14 +89,14 @@ public class MenuTests {
     Play.Run("type m_NameChangeInput Bob", "call MainMenuManager.CompleteNameChange", "wait 2");
     Assert.Equal("Bob", Play.Data.GetUserName());
     Assert.Equal("Bob", Play.Text("m_UserNameText"));
-    Assert.False(On("m_NameChangePanel"));
+    Assert.False(Play.Active("m_NameChangePanel"));
     Assert.Equal("Bob", Player(Me).Name);
     Play.Run("scene UIScene", "wait 3");
     Assert.Single(Play.Server.Players);
 
     Menu("Alice");
-    Assert.False(On("m_NameChangePanel"));
-    Assert.True(On("MenuPrompt0"));
+    Assert.False(Play.Active("m_NameChangePanel"));
+    Assert.True(Play.Active("MenuPrompt0"));
     Post("updateUserName", "id", Me, "name", "Old");
     Play.Run("call MainMenuManager.CompleteNameChange", "wait 2");
     Assert.Equal("Alice", Play.Data.GetUserName());
@@ -111,7 +110,7 @@ public class MenuTests {
     Play.Fresh(); Play.Start();
     Play.Data.AddGold(600); Play.Data.AddMissionFinishStageCount(1);
     Play.Scene("UIScene", 3);
-    Assert.True(On("m_MissionPanel"));
+    Assert.True(Play.Active("m_MissionPanel"));
     Assert.Equal(3, Rows<MissionRowItem>());
     Assert.Equal("Collect 1000 coins", Row(0).m_DescriptionText.text);
     Assert.Equal("600/1000", Row(0).m_ProgressLbl.text);
@@ -149,7 +148,7 @@ public class MenuTests {
     Assert.Equal(700, Play.Data.GetGolds());
     Assert.Equal(1, Play.Server.BattleLogs.Single(l => l.BlId.ToString() == bl).MoneyReduced);
     Assert.Equal(700, Player(Me).Gold);
-    Assert.True(On("m_RaidedLogPanel"));
+    Assert.True(Play.Active("m_RaidedLogPanel"));
     BattleLogItems raided = Assert.Single(EngineHost.ActiveComponents<BattleLogItems>());
     Assert.Equal("Eve", raided.m_OpponentNameLbl.text);
     Assert.Equal("300", raided.m_CoinTakenLbl.text);
@@ -157,16 +156,16 @@ public class MenuTests {
     Assert.StartsWith("0 H ", raided.m_AttackTimeLbl.text);
 
     Play.Run("call MainMenuManager.CloseRaidedLog");
-    Assert.False(On("m_RaidedLogPanel"));
+    Assert.False(Play.Active("m_RaidedLogPanel"));
     Play.Run("call MainMenuManager.ShowBattleLog");
-    Assert.True(On("m_DefenseLogPanel"));
+    Assert.True(Play.Active("m_DefenseLogPanel"));
     Assert.Equal("Eve", Assert.Single(EngineHost.ActiveComponents<BattleLogItems>()).m_OpponentNameLbl.text);
     Play.Run("call MainMenuManager.HideBattleLog");
     Assert.Equal(0, Rows<BattleLogItems>());
 
     Play.Run("scene UIScene", "wait 3");
     Assert.Equal(700, Play.Data.GetGolds());
-    Assert.False(On("m_RaidedLogPanel"));
+    Assert.False(Play.Active("m_RaidedLogPanel"));
     Play.Run("call MainMenuManager.ShowBattleLog");
     Assert.Equal(1, Rows<BattleLogItems>());
     Assert.True(Play.NoExceptions(), Play.Log.ToString());
@@ -228,7 +227,7 @@ public class MenuTests {
     Play.Fresh("Leader" + Guid.NewGuid().ToString("N")); Play.Start();
     SteamAchivement.Instance.SetStat("star_statistic_v1", 7);
     Play.Scene("UIScene", 3);
-    Assert.True(On("m_LeaderboardStatsPanel"));
+    Assert.True(Play.Active("m_LeaderboardStatsPanel"));
     Assert.Equal("7", Play.Text("m_LeaderboardStarLbl"));
     Assert.True(SteamLeaderboard.Instance.UserPosition >= 1);
     Assert.Equal(SteamLeaderboard.Instance.UserPosition.ToString(), Play.Text("m_LeaderboardPositionLbl"));
@@ -236,15 +235,15 @@ public class MenuTests {
     Assert.True(Play.Logged("[steam overlay] " + SteamLeaderboard.Instance.m_LeaderboardURL));
 
     Menu();
-    Assert.False(On("m_LeaderboardStatsPanel"));
+    Assert.False(Play.Active("m_LeaderboardStatsPanel"));
   }
 
   [Fact] public void ExitDialogOpensClosesQuits() {
     Menu();
     Play.Run("call MainMenuManager.OpenExitDialog");
-    Assert.True(On("m_ExitDialog"));
+    Assert.True(Play.Active("m_ExitDialog"));
     Play.Run("call MainMenuManager.CloseExitDialog");
-    Assert.False(On("m_ExitDialog"));
+    Assert.False(Play.Active("m_ExitDialog"));
     Assert.False(EngineHost.QuitRequested);
     Play.Run("call MainMenuManager.Exit");
     Assert.True(EngineHost.QuitRequested);
@@ -271,7 +270,7 @@ public class MenuTests {
     Play.Data.AddMissionFinishStageCount(1);
     Play.Run("scene UIScene", "wait 3", "call MainMenuManager.ClaimAllMission", "wait 0.1");
     Assert.Equal(13, Play.Data.GetKeyPicks());
-    Assert.False(On("m_MissionPanel"));
+    Assert.False(Play.Active("m_MissionPanel"));
     Play.Run("call MainMenuManager.ShowMissionPanel");
     Assert.Equal("Collect 1000 coins", Row(0).m_DescriptionText.text);
   }
@@ -286,11 +285,11 @@ public class MenuTests {
     Assert.True(Play.Data.GetMenuTutorialComplete());
 
     Menu();
-    Assert.True(On("m_DragTrapArrow"));
+    Assert.True(Play.Active("m_DragTrapArrow"));
     Play.Run("call InStageEditorManager.TryEditDungeon", "wait 1", "uidrag PlatformEditorUIItem#2 0 0");
-    Assert.False(On("m_DragTrapArrow"));
-    Assert.True(On("m_BuyTrapArrow"));
-    Assert.True(On("MenuPrompt0"));
+    Assert.False(Play.Active("m_DragTrapArrow"));
+    Assert.True(Play.Active("m_BuyTrapArrow"));
+    Assert.True(Play.Active("MenuPrompt0"));
     Assert.True(Play.Data.GetDragTrapTutorialComplete());
     Assert.True(Play.Data.GetTrapBuyEnabled());
   }
@@ -303,7 +302,7 @@ public class MenuTests {
     string id = d.Year.ToString() + d.Month + d.Day + "0001";
     Assert.Equal(id, Me);
     Assert.Equal("User" + id, Play.Data.GetUserName());
-    Assert.True(On("m_NameChangePanel"));
+    Assert.True(Play.Active("m_NameChangePanel"));
     Assert.Equal(0, Rows<BattleLogItems>());
   }
 
