@@ -1,4 +1,3 @@
-using System.Collections;
 using UnityEngine;
 
 public class NotificationManager : MonoBehaviour {
@@ -23,11 +22,6 @@ public class NotificationManager : MonoBehaviour {
 	public void ShowKeySpentNotification(Vector3 position) {
 		GameObject go = Instantiate(m_KeySpentPrefab, position, Quaternion.identity) as GameObject;
 		go.transform.SetParent(m_KeySpentParent, true);
-		StartCoroutine(RemoveKeySpent(go));
-	}
-
-	IEnumerator RemoveKeySpent(GameObject go) {
-		yield return new WaitForSeconds(1f);
-		Destroy(go);
+		Destroy(go, 1f);
 	}
 }

@@ -46,10 +46,6 @@ public class bw_GameManager : MonoBehaviour {
 		DontDestroyOnLoad(gameObject);
 	}
 
-	void OnDestroy() {
-		if (instance == this) instance = null;
-	}
-
 	int GetInt(string key, int start) { return PlayerPrefs.GetInt(key, start); }
 	void SetInt(string key, int value) { PlayerPrefs.SetInt(key, value); }
 	bool GetFlag(string key, bool start) { return PlayerPrefs.GetInt(key, start ? 1 : 0) == 1; }
