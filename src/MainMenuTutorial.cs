@@ -12,6 +12,18 @@ public class MainMenuTutorial : MonoBehaviour {
 		instance = this;
 	}
 
+	// Picks up the saved steps: the drag arrow until the drag-trap step is done, then the buy arrow and the
+	// first prompt while the menu tutorial is unfinished.
+	void Start() {
+		bool menuDone = bw_GameManager.instance.GetMenuTutorialComplete();
+		bool dragDone = bw_GameManager.instance.GetDragTrapTutorialComplete();
+		m_DragTrapArrow.SetActive(!menuDone && !dragDone);
+		if (!menuDone && dragDone) {
+			ShowBuyTrapArrow();
+			ShowTutorial(0);
+		}
+	}
+
 	public void ShowTutorial(int index) {
 		for (int i = 0; i < m_TutorialObject.Length; i++) {
 			m_TutorialObject[i].SetActive(false);

@@ -283,6 +283,9 @@ public class MenuTests {
     Play.Run("call MainMenuTutorial.ShowTutorial 4");
     Assert.All(Play.Get<MainMenuTutorial>().m_TutorialObject, o => Assert.False(o.activeSelf));
     Assert.True(Play.Data.GetMenuTutorialComplete());
+    Play.Run("scene UIScene", "wait 3");
+    Assert.False(Play.Active("m_DragTrapArrow"));
+    Assert.False(Play.Active("MenuPrompt0"));
 
     Menu();
     Assert.True(Play.Active("m_DragTrapArrow"));
@@ -292,6 +295,11 @@ public class MenuTests {
     Assert.True(Play.Active("MenuPrompt0"));
     Assert.True(Play.Data.GetDragTrapTutorialComplete());
     Assert.True(Play.Data.GetTrapBuyEnabled());
+    // The next visit of the same save resumes the unfinished tutorial without the drag arrow.
+    Play.Run("scene UIScene", "wait 3");
+    Assert.False(Play.Active("m_DragTrapArrow"));
+    Assert.True(Play.Active("m_BuyTrapArrow"));
+    Assert.True(Play.Active("MenuPrompt0"));
   }
 
   [Fact] public void RegisterFailureGivesLocalIdAndNamePanel() {
