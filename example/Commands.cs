@@ -102,6 +102,8 @@ namespace Example
             int dot = target.LastIndexOf('.');
             Component c = Find(target.Substring(0, dot));
             string name = target.Substring(dot + 1);
+            Button button = c.GetComponent<Button>();
+            if (button != null && !button.interactable) return c.gameObject.name + ": the button is not interactable";
             foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
             {
                 ParameterInfo[] ps = m.GetParameters();

@@ -60,7 +60,7 @@ namespace Example
             Fill.Of(ui, "m_KeyPinPanel", "m_KeyPopup", "m_LevelUpUI", "m_ClaimBtn");
             ui.m_PlayerHealthBar.fillAmount = 1f;
 
-            KeyPinManager kp = Go("KeyPinManager").AddComponent<KeyPinManager>();
+            KeyPinManager kp = Go("KeyPinManager", ui.m_KeyPinPanel.transform).AddComponent<KeyPinManager>();
             kp.m_CurrentSlots = new List<int>();
             for (int i = 0; i < 10; i++)
             {

@@ -30,6 +30,7 @@ namespace Tests
                 if (Server != null) Server.Stop();
                 Server = new StandInServer();
                 Server.Start();
+                Environment.SetEnvironmentVariable("STEAM_STANDIN_DIR", Directory.CreateTempSubdirectory("steam").FullName);
             }
             PlayerPrefs.Folder = saveDir ?? Directory.CreateTempSubdirectory("prefs").FullName;
             Log.Clear();

@@ -364,6 +364,8 @@ namespace Tests
             Play.Start();
             Play.Scene("Dungeon");
             Assert.Equal("2000", Play.Text("m_TreasureCoin"));
+            Play.Run("click 0 0");
+            Assert.True(Play.Active("m_KeyPinPanel"));
             Assert.False(Play.Active("buttonBack"));
             Solve();
             Win();
@@ -391,6 +393,7 @@ namespace Tests
             Play.Scene("PVP");
             Assert.Equal("500", Play.Text("m_TreasureCoin"));
             Assert.True(Play.Active("m_SkipBtn"));
+            Play.Run("click 0 0");
             Assert.True(Play.Active("buttonBack"));
         }
 

@@ -187,7 +187,8 @@ namespace GameServer
             switch (action)
             {
                 case "registerMe":
-                    player = new Player { Id = m_Players.Count == 0 ? 1 : m_Players.Max(p => p.Id) + 1 };
+                    // A new player starts with the game's starting gold; the game sends gold only when it changes.
+                    player = new Player { Id = m_Players.Count == 0 ? 1 : m_Players.Max(p => p.Id) + 1, Gold = 1000 };
                     string name = fields["name"];
                     player.Name = string.IsNullOrEmpty(name) ? "USER" + player.Id : name;
                     m_Players.Add(player);

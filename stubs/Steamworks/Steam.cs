@@ -1,7 +1,11 @@
-// Stand-in for the Steam client API (Steamworks): on only when STEAM_STANDIN_PERSONA names the signed-in persona; stats, achievements and leaderboards kept in memory for the process.
+// Stand-in for the Steam client API (Steamworks): on only when STEAM_STANDIN_PERSONA names the signed-in persona;
+// each persona's stats and the leaderboards' scores kept in steam-standin.json in the folder STEAM_STANDIN_DIR
+// names (by default the working folder), shared by every run on the machine; achievements kept for the process.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text;
+using System.Text.Json;
 
 namespace Steamworks
 {
@@ -16,6 +20,7 @@ namespace Steamworks
         {
             string persona = Environment.GetEnvironmentVariable("STEAM_STANDIN_PERSONA");
             s_Persona = string.IsNullOrEmpty(persona) ? null : persona;
+            if (Running) SteamUserStats.Load();
             return Running;
         }
 
@@ -66,10 +71,47 @@ namespace Steamworks
 
     public static class SteamUserStats
     {
-        static readonly Dictionary<string, int> s_Stats = new Dictionary<string, int>();
+        // What the file keeps: persona → stat → value, and board name → Steam id → score.
+        class Kept
+        {
+            public Dictionary<string, Dictionary<string, int>> Stats { get; set; } = new Dictionary<string, Dictionary<string, int>>();
+            public Dictionary<string, Dictionary<string, int>> Boards { get; set; } = new Dictionary<string, Dictionary<string, int>>();
+        }
+
+        static Dictionary<string, int> s_Stats = new Dictionary<string, int>();
+        static Dictionary<string, Dictionary<string, int>> s_Boards = new Dictionary<string, Dictionary<string, int>>();
         static readonly HashSet<string> s_Achievements = new HashSet<string>();
         static readonly List<string> s_BoardNames = new List<string>();
-        static readonly List<Dictionary<ulong, int>> s_Boards = new List<Dictionary<ulong, int>>();
+
+        static string FilePath()
+        {
+            string dir = Environment.GetEnvironmentVariable("STEAM_STANDIN_DIR");
+            return Path.Combine(string.IsNullOrEmpty(dir) ? Environment.CurrentDirectory : dir, "steam-standin.json");
+        }
+
+        static Kept Read()
+        {
+            string path = FilePath();
+            return File.Exists(path) ? JsonSerializer.Deserialize<Kept>(File.ReadAllText(path)) : new Kept();
+        }
+
+        // Reads the file again, lets change add to it, writes it, and keeps its boards.
+        static void Update(Action<Kept> change)
+        {
+            Kept kept = Read();
+            change(kept);
+            File.WriteAllText(FilePath(), JsonSerializer.Serialize(kept));
+            s_Boards = kept.Boards;
+        }
+
+        // The signed-in persona's stats and every board's scores, as the file holds them when Steam starts.
+        internal static void Load()
+        {
+            Kept kept = Read();
+            Dictionary<string, int> stats;
+            s_Stats = kept.Stats.TryGetValue(SteamAPI.s_Persona, out stats) ? stats : new Dictionary<string, int>();
+            s_Boards = kept.Boards;
+        }
 
         public static bool GetStat(string name, out int value)
         {
@@ -93,9 +135,12 @@ namespace Steamworks
             return true;
         }
 
+        // Keeps the signed-in persona's stats in the file.
         public static bool StoreStats()
         {
-            return SteamAPI.Running;
+            if (!SteamAPI.Running) return false;
+            Update(kept => kept.Stats[SteamAPI.s_Persona] = new Dictionary<string, int>(s_Stats));
+            return true;
         }
 
         // Handle of the named board (created on first use); m_SteamLeaderboard 0 when Steam is off.
@@ -103,24 +148,27 @@ namespace Steamworks
         {
             SteamLeaderboard_t board = new SteamLeaderboard_t();
             if (!SteamAPI.Running) return board;
-            int i = s_BoardNames.IndexOf(name);
-            if (i < 0) { s_BoardNames.Add(name); s_Boards.Add(new Dictionary<ulong, int>()); i = s_BoardNames.Count - 1; }
-            board.m_SteamLeaderboard = (ulong)i + 1;
+            if (!s_BoardNames.Contains(name)) s_BoardNames.Add(name);
+            board.m_SteamLeaderboard = (ulong)s_BoardNames.IndexOf(name) + 1;
             return board;
         }
 
-        static Dictionary<ulong, int> Board(SteamLeaderboard_t board)
+        static string BoardName(SteamLeaderboard_t board)
         {
-            if (!SteamAPI.Running || board.m_SteamLeaderboard == 0 || board.m_SteamLeaderboard > (ulong)s_Boards.Count) return null;
-            return s_Boards[(int)board.m_SteamLeaderboard - 1];
+            if (!SteamAPI.Running || board.m_SteamLeaderboard == 0 || board.m_SteamLeaderboard > (ulong)s_BoardNames.Count) return null;
+            return s_BoardNames[(int)board.m_SteamLeaderboard - 1];
         }
 
-        // The signed-in user's score on the board becomes score (replacing the previous one).
+        // The signed-in user's score on the board becomes score (replacing the previous one), kept in the file.
         public static bool UploadLeaderboardScore(SteamLeaderboard_t board, int score)
         {
-            Dictionary<ulong, int> scores = Board(board);
-            if (scores == null) return false;
-            scores[SteamUser.GetSteamID().m_SteamID] = score;
+            string name = BoardName(board);
+            if (name == null) return false;
+            Update(kept =>
+            {
+                if (!kept.Boards.ContainsKey(name)) kept.Boards[name] = new Dictionary<string, int>();
+                kept.Boards[name][SteamUser.GetSteamID().ToString()] = score;
+            });
             return true;
         }
 
@@ -129,8 +177,9 @@ namespace Steamworks
         {
             rank = 0;
             score = 0;
-            Dictionary<ulong, int> scores = Board(board);
-            if (scores == null || !scores.TryGetValue(SteamUser.GetSteamID().m_SteamID, out score)) return false;
+            string name = BoardName(board);
+            Dictionary<string, int> scores;
+            if (name == null || !s_Boards.TryGetValue(name, out scores) || !scores.TryGetValue(SteamUser.GetSteamID().ToString(), out score)) return false;
             rank = 1;
             foreach (int s in scores.Values) if (s > score) rank++;
             return true;
