@@ -126,7 +126,7 @@ public class bw_GameManager : MonoBehaviour {
 	int GetPlayerExp() { return GetInt("PlayerExp", 0); }
 	int GetExpNeeded() { return 100 * GetPlayerDisplayLevel(); }
 
-	public float GetPlayerExpBar() { return Math.Min(1f, Math.Max(0f, (float)GetPlayerExp() / GetExpNeeded())); }
+	public float GetPlayerExpBar() { return Mathf.Clamp01((float)GetPlayerExp() / GetExpNeeded()); }
 	public void AddPlayerExp(int amount) { SetInt("PlayerExp", GetPlayerExp() + amount); }
 	public bool CheckPlayerLeveledUp() { return GetPlayerExp() >= GetExpNeeded(); }
 
@@ -159,7 +159,7 @@ public class bw_GameManager : MonoBehaviour {
 
 	// Key pin
 	public KeyPinDigit GetPinDigitValueFromLvl(int lvl) {
-		return (KeyPinDigit)Math.Clamp(lvl - 1, 0, (int)KeyPinDigit.TenDigit);
+		return (KeyPinDigit)Mathf.Clamp(lvl - 1, 0, (int)KeyPinDigit.TenDigit);
 	}
 
 	public KeyPinSlot GetPinSlotValueFromLvl(int lvl) {
@@ -216,7 +216,7 @@ public class bw_GameManager : MonoBehaviour {
 
 	public int getAvailableTrap(string id) { return GetInt("Trap_" + id, GetTrapStart(id)); }
 	public void addAvailableTrap(string id) { SetInt("Trap_" + id, getAvailableTrap(id) + 1); }
-	public void removeAvailableTrap(string id) { SetInt("Trap_" + id, Math.Max(0, getAvailableTrap(id) - 1)); }
+	public void removeAvailableTrap(string id) { SetInt("Trap_" + id, Mathf.Max(0, getAvailableTrap(id) - 1)); }
 
 	public bool BuyTrap(string id, int cost) {
 		if (!ReduceGold(cost)) return false;
@@ -265,7 +265,7 @@ public class bw_GameManager : MonoBehaviour {
 	public MissionItem GetMissionItemFromIndex(int index) { return MissionItemList.Load()[index]; }
 	public string GetMissionDescriptionFromIndex(int index) { return GetMissionItemFromIndex(index).m_Description; }
 
-	int GetMissionProgress(MissionItem item) { return Math.Min(GetMissionCount(item.m_MissionType), item.m_Target); }
+	int GetMissionProgress(MissionItem item) { return Mathf.Min(GetMissionCount(item.m_MissionType), item.m_Target); }
 
 	public string GetMissionProgressFromIndex(int index) {
 		MissionItem item = GetMissionItemFromIndex(index);

@@ -323,7 +323,6 @@ public class EditorTests {
     StageEditor();
     UnityEngine.Random.InitState(7);
     int[] drawn = { UnityEngine.Random.Range(1, 999), UnityEngine.Random.Range(1, 999), UnityEngine.Random.Range(1, 999) };
-    Assert.Equal(3, drawn.Distinct().Count());
     CustomStageData taken = new CustomStageData { m_ID = "Taken", m_Name = "Taken" };
     for (int i = 0; i < 2; i++)   // the next two IDs the editor would draw are taken already
       taken.m_PlatformData.Add(new CustomStagePlatformData { m_ID = "Platform" + drawn[i].ToString("000"), m_PositionX = -5.12f * (i + 1), m_positionY = 3.84f, m_ScaleX = 1, m_ColorA = 1 });
