@@ -414,7 +414,6 @@ public class InStageEditorManager : MonoBehaviour {
     IEnumerator SaveplayerDungeon()
     {
         LoadingManager.instance.StartLoading();
-        yield return new WaitForSeconds(0.5f);
         // The delete control is hidden before the snapshot and reload, so it does not stay on a
         // piece that is about to be destroyed.
         m_ControlUI.m_ControllerDelete.gameObject.SetActive(false);
@@ -458,8 +457,13 @@ public class InStageEditorManager : MonoBehaviour {
             }
         }
 
+        // The snapshot is taken at the call, before a flush started beside it empties
+        // m_PlatformList; it is stored after the wait.
+        yield return new WaitForSeconds(0.5f);
+
             // Publish path: store the layout as published, reload it from storage, then upload.
             // The unpublished draft is overwritten only when the upload reports no error.
+            // Draft path: store the layout as the draft, then show the published layout again.
             if (SavePlayerDungeonParameter)
             {
                 StageEditorManager.instance.SavePublishedDungeonData(theData);
@@ -472,7 +476,7 @@ public class InStageEditorManager : MonoBehaviour {
             {
                 StageEditorManager.instance.SaveUnpublishedDungeonData(theData);
 
-                FlushinstantiatedPlatform(false, true);
+                FlushinstantiatedPlatform(true, true);
             m_UIPosition = UIPosition.OnMenu;
             m_GameMode = GameMode.EditMode;
         }
@@ -763,9 +767,8 @@ public class InStageEditorManager : MonoBehaviour {
 
     public void TryCancelEditDungeon()
     {
-        // SavePlayerDungeon runs as a coroutine that waits 0.5 s before taking its snapshot. The
-        // flush below starts at once, so the snapshot is taken from whatever the scene holds by
-        // then.
+        // SavePlayerDungeon takes its snapshot of the edited pieces at once, before the flush
+        // below empties the scene, and stores it as the draft after 0.5 s.
         SavePlayerDungeon(false);
         MainMenuManager.instance.m_UI.TryCancelEditDungeon();
         m_GameMode = GameMode.PlayMode;
@@ -911,18 +914,18 @@ public class InStageEditorManager : MonoBehaviour {
 
     public void AddZDept()
     {
-        SelectedObject.sortingOrder += 1;
         if (SelectedObject != null)
         {
+            SelectedObject.sortingOrder += 1;
             m_ControlUI.m_SortingLayerInput.text = SelectedObject.sortingOrder.ToString();
         }
     }
 
     public void MinZDept()
     {
-        SelectedObject.sortingOrder -= 1;
         if(SelectedObject != null)
         {
+            SelectedObject.sortingOrder -= 1;
             m_ControlUI.m_SortingLayerInput.text = SelectedObject.sortingOrder.ToString();
         }
     }

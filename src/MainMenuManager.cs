@@ -37,6 +37,7 @@ public class MainMenuManager : MonoBehaviour {
     private bool m_NewDungeonSendedToServer;
     private ShopManager m_Shop;
     private bool RefreshValueUIActive;
+    private bool RefreshValueUIAgain;
 
     private string m_SelectedTrapIDToBuy;
     private int m_SelectedTrapCostToBuy;
@@ -182,7 +183,8 @@ public class MainMenuManager : MonoBehaviour {
 
     IEnumerator RegisterMe() {
         string url = bw_GameManager.instance.m_Domain + "action=registerMe";
-        WWW download = new WWW(url);
+        // A WWW sends its request when made, so the plain one is made only without Steam.
+        WWW download = SteamManager.Initialized ? null : new WWW(url);
         if (SteamManager.Initialized) {
             WWWForm form = new WWWForm();
             form.AddField("name", Steamworks.SteamFriends.GetPersonaName());
@@ -195,7 +197,7 @@ public class MainMenuManager : MonoBehaviour {
 
             string newId = System.DateTime.Now.Year.ToString() +
                            System.DateTime.Now.Month.ToString() +
-                           System.DateTime.Now.Day.ToString() + "0001";
+                           System.DateTime.Now.Day.ToString() + System.DateTime.Now.ToString("HHmmssfff");
             bw_GameManager.instance.SetUserData(newId, "User" + newId);
             m_UI.ShowNameChanger();
             m_UserNameCreated = true;
@@ -396,7 +398,13 @@ public class MainMenuManager : MonoBehaviour {
 
             yield return null;
             RefreshValueUIActive = false;
+            // A refresh asked for while this one ran starts now, so the labels show the new values.
+            if (RefreshValueUIAgain) {
+                RefreshValueUIAgain = false;
+                StartCoroutine(refreshValueUI());
+            }
         }
+        else RefreshValueUIAgain = true;
     }
 
     public void GetBattleLog() {

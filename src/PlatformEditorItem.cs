@@ -130,7 +130,8 @@ public class PlatformEditorItem : MonoBehaviour
         gameObject.transform.eulerAngles = new Vector3(gameObject.transform.eulerAngles.x, gameObject.transform.eulerAngles.y, gameObject.transform.eulerAngles.z - 90);
         afterRotate = true;
 
-        draggingObjectFirst = InStageEditorManager.instance.DraggingObject;
+        // A rotation within the second keeps the value saved by the first, not its forced true.
+        if (!IsInvoking("resetDragging")) draggingObjectFirst = InStageEditorManager.instance.DraggingObject;
         InStageEditorManager.instance.DraggingObject = true;
         Invoke("resetDragging", 1.0f);
     }
@@ -183,6 +184,8 @@ public class PlatformEditorItem : MonoBehaviour
         // bottom push runs first, and the side pushes use distances measured before any move.
         if (_hitLeftOfChar.distance > 0 || _hitRightOfChar.distance > 0 || _hitTopOfChar.distance > 0 || _hitBottomOfChar.distance > 0)
         {
+            // A release beside a surface is the first mouse-up after a rotation too.
+            afterRotate = false;
             bool right = false;
             bool left = false;
             bool top = false;
@@ -191,7 +194,7 @@ public class PlatformEditorItem : MonoBehaviour
             // eulerAngles.z reads back in the range 0 to 360, so these bands pick out the four
             // quarter turns RotateObject makes. Any other angle leaves every flag false, and the
             // hits move nothing.
-            if (transform.rotation.eulerAngles.z > -1 && transform.rotation.eulerAngles.z < 1)
+            if (transform.rotation.eulerAngles.z < 1 || transform.rotation.eulerAngles.z > 359)
             {
                 right = true;
             }

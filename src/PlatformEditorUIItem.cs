@@ -113,16 +113,17 @@ public class PlatformEditorUIItem : MonoBehaviour, IBeginDragHandler, IDragHandl
     }
 
     public void OnEndDrag(PointerEventData eventData) {
-        // Runs before the PlayMode return, so the stock removal, save and trap UI refresh happen
-        // in either mode.
-        bw_GameManager.instance.removeAvailableTrap(StageEditorManager.instance.GetPlatformByIndex(m_PlatformIndex).m_ID);
-        InStageEditorManager.instance.SaveUnpublishedDungeonmanually(false);
-        InStageEditorManager.instance.RefreshTrapUI();
-        
-
+        // In PlayMode OnBeginDrag placed nothing, so there is no stock to take and no draft to save.
         if (InStageEditorManager.instance.m_GameMode == GameMode.PlayMode) {
             return;
         }
+        // Only a trap takes one from its stock (never below zero, so a trap with no stock, which
+        // was not placed, keeps zero).
+        if (StageEditorManager.instance.GetPlatformByIndex(m_PlatformIndex).m_Group == PlatformGroup.Trap || StageEditorManager.instance.GetPlatformByIndex(m_PlatformIndex).m_Group == PlatformGroup.TrapFreeMove)
+            bw_GameManager.instance.removeAvailableTrap(StageEditorManager.instance.GetPlatformByIndex(m_PlatformIndex).m_ID);
+        InStageEditorManager.instance.SaveUnpublishedDungeonmanually(false);
+        InStageEditorManager.instance.RefreshTrapUI();
+        
         InStageEditorManager.instance.DraggingObject = false;
 
         if (StageEditorManager.instance.GetPlatformByIndex(m_PlatformIndex).m_Group == PlatformGroup.Trap || StageEditorManager.instance.GetPlatformByIndex(m_PlatformIndex).m_Group == PlatformGroup.TrapFreeMove) {

@@ -41,10 +41,11 @@ public class StageEditorItemHandles : MonoBehaviour {
 			return;
 		}
 		
-		// One branch per rotation, each allowing 1 degree either side of 0, 180, 270 or 90. All of
+		// One branch per rotation, each allowing 1 degree either side of 0 (read back as 0 to 1 or
+		// 359 to 360), 180, 270 or 90. All of
 		// them round to the nearest step and force y to 0. The 270 and 90 cases read the pointer's
 		// y, and the 180 and 270 cases negate the result.
-		if(transform.parent.rotation.eulerAngles.z > -1 && transform.parent.rotation.eulerAngles.z < 1) {
+		if(transform.parent.rotation.eulerAngles.z < 1 || transform.parent.rotation.eulerAngles.z > 359) {
 			Vector3 mouseScreenPosition = InStageEditorManager.instance.m_MainCamera.ScreenToWorldPoint(Input.mousePosition);
 			transform.localPosition = mouseScreenPosition + m_TouchOffset;
 			

@@ -159,8 +159,21 @@ public class EditorTests {
     Assert.Equal(GameMode.PlayMode, Ed.m_GameMode);
     Assert.False(Play.Active("m_EditDungeonControls"));
     Assert.Equal(published, PlayerPrefs.GetString("PlayerDungeonPublished"));
-    Assert.Equal(13, Sem.GetPlayerUnpublishedData().m_PlatformData.Count);
+    Assert.Equal(14, Sem.GetPlayerUnpublishedData().m_PlatformData.Count);
+    Drop("Platform", 0f, 2.56f);   // a palette drag in PlayMode places nothing and saves no draft
+    Assert.Equal(13, Pieces().Count);
+    Assert.Equal(14, Sem.GetPlayerUnpublishedData().m_PlatformData.Count);
+    Play.Run("call InStageEditorManager.TryEditDungeon", "wait 1.5");
+    Assert.NotNull(At(0, 0));
     Assert.True(Play.NoExceptions(), Play.Log.ToString());
+  }
+
+  [Fact] public void HandleFollowsDragWithItsPieceJustUnderAFullTurn() {
+    EditPlayerDungeon();
+    PlatformEditorItem moving = At(2.56f, -2.2f);
+    moving.transform.eulerAngles = new Vector3(0, 0, -0.5f);   // read back as 359.5
+    Drag(5.12f, -2.2f, 7.68f, -2.2f);
+    Assert.Equal(5.12f, moving.m_Handles[1].localPosition.x, 1);
   }
 
   [Fact] public void Job13_CustomStageNewSaveAutosaveLoad() {

@@ -95,6 +95,7 @@ public class MenuTests {
     Assert.Single(Play.Server.Players);
 
     Menu("Alice");
+    Assert.Single(Play.Server.Players);   // a Steam player is registered once
     Assert.False(Play.Active("m_NameChangePanel"));
     Assert.True(Play.Active("MenuPrompt0"));
     Post("updateUserName", "id", Me, "name", "Old");
@@ -295,13 +296,17 @@ public class MenuTests {
   }
 
   [Fact] public void RegisterFailureGivesLocalIdAndNamePanel() {
-    Play.Fresh(); Play.Start();
-    Play.Server.Stop();
-    Play.Scene("UIScene", 3);
-    DateTime d = DateTime.Now;
-    string id = d.Year.ToString() + d.Month + d.Day + "0001";
-    Assert.Equal(id, Me);
-    Assert.Equal("User" + id, Play.Data.GetUserName());
+    var ids = new List<string>();
+    for (int i = 0; i < 2; i++) {   // two new players on the same day get IDs of their own
+      Play.Fresh(); Play.Start();
+      Play.Server.Stop();
+      Play.Scene("UIScene", 3);
+      DateTime d = DateTime.Now;
+      Assert.StartsWith(d.Year.ToString() + d.Month + d.Day, Me);
+      Assert.Equal("User" + Me, Play.Data.GetUserName());
+      ids.Add(Me);
+    }
+    Assert.NotEqual(ids[0], ids[1]);
     Assert.True(Play.Active("m_NameChangePanel"));
     Assert.Equal(0, Rows<BattleLogItems>());
   }

@@ -68,5 +68,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.m_MethodName == methodName); }
 
         public void Invoke(string methodName, float time) { Coroutines.AddInvoke(this, methodName, time); }
+        public bool IsInvoking(string methodName) { return Coroutines.IsInvoking(this, methodName); }
     }
 }

@@ -124,6 +124,11 @@ namespace UnityEngine
             s_Invokes.Add(new Invocation { owner = owner, method = method, time = Time.s_Time + delay });
         }
 
+        internal static bool IsInvoking(MonoBehaviour owner, string method)
+        {
+            return s_Invokes.Exists(i => i.owner == (object)owner && i.method == method && !i.cancelled);
+        }
+
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
             foreach (Invocation i in s_Invokes) if (i.owner == (object)owner && (method == null || i.method == method)) i.cancelled = true;

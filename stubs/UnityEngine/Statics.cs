@@ -37,7 +37,7 @@ namespace UnityEngine
     public static class Application
     {
         public static int targetFrameRate = -1;
-        public static bool isEditor { get { return false; } }
+        public static bool isPlaying { get { return true; } }
         public static string persistentDataPath { get { return PlayerPrefs.FolderPath; } }
         public static void Quit() { EngineHost.QuitRequested = true; }
     }

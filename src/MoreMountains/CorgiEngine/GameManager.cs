@@ -326,6 +326,7 @@ namespace MoreMountains.CorgiEngine
                     if (SteamManager.Initialized)
                     {
                         SteamAchivement.Instance.SetStat("star_pvp_statistic_v1", SteamAchivement.Instance.m_SteamStatistic.StarPVPStatistic + stars);
+                        SteamAchivement.Instance.StoreStat();
                     }
 
                     if(bw_GameManager.instance.GetMenuTutorialComplete())

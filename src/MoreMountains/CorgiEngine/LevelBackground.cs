@@ -31,7 +31,7 @@ namespace MoreMountains.CorgiEngine
             }
             if (FollowCamera)
             {
-                if ( (!FollowCameraEditMode) && (Application.isEditor) )
+                if ( (!FollowCameraEditMode) && (!Application.isPlaying) )
                 {
                     return;
                 }

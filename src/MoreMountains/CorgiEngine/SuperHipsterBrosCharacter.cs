@@ -10,6 +10,14 @@ namespace MoreMountains.CorgiEngine
 	public class SuperHipsterBrosCharacter : CharacterBehavior
 	{
 		private Color initialColor;
+
+		protected override void Start()
+		{
+			base.Start();
+			// The hurt flicker in TakeDamage ends on this colour.
+			if (GetComponent<SpriteRenderer>() != null) initialColor = GetComponent<SpriteRenderer>().color;
+		}
+
 		public virtual void Grow(float growthFactor)
 		{
 			this.transform.localScale *= growthFactor;
