@@ -189,9 +189,9 @@ public class PVPDungeonBuilder : MonoBehaviour {
 
     public void FindTarget()
     {
-        // Costs 100 gold per search, taken only once the menu tutorial is complete. ReduceGold
-        // reports whether the player could pay.
-        bool enough = bw_GameManager.instance.GetMenuTutorialComplete() && bw_GameManager.instance.ReduceGold(100);
+        // Costs 100 gold per search. ReduceGold reports whether the player could pay; before the
+        // menu tutorial is complete no search starts below, so no gold is taken.
+        bool enough = !bw_GameManager.instance.GetMenuTutorialComplete() || bw_GameManager.instance.ReduceGold(100);
         if(enough){
             //find pvp target to start
             if(bw_GameManager.instance.GetMenuTutorialComplete()){
