@@ -9,7 +9,7 @@ public class PinDigits : MonoBehaviour
 {
 
     private KeyPinManager m_Manager;
-    private int m_Digits;
+    private int m_Digit;
     public Text m_Lbl;
     private Image m_Img;
     private bool activated = false;
@@ -37,18 +37,18 @@ public class PinDigits : MonoBehaviour
     public void init(KeyPinManager manager, int digit)
     {
         m_Manager = manager;
-        m_Digits = digit;
+        m_Digit = digit;
         m_Img = GetComponent<Image>();
         m_NormalColor = m_Img.color;
     }
 
     public void SelectDigit()
     {
-        bool isPinCompleted = m_Manager.SelectPinDigit(this, m_Digits);
+        bool isRightDigit = m_Manager.SelectPinDigit(this, m_Digit);
 
-        // A digit that doesn't complete the PIN is locked and shown red until the next
-        // onKeySlotUnlocked.
-        if(isPinCompleted == false)
+        // A wrong digit, or any digit pressed with no picks left, is locked and shown red until
+        // the next onKeySlotUnlocked.
+        if(isRightDigit == false)
         {
             m_Btn.interactable = false;
             m_Img.color = Color.red;

@@ -34,16 +34,15 @@ public class StageEditorItemUI : MonoBehaviour {
 
 		for(int  i = 0; i < UIToHide.Length; i++) {
 			if(UIToHide[i].GetComponents<Collider2D>() != null) {
-				Collider2D[] CollidersCopy = new Collider2D[UIToHide[i].GetComponents<Collider2D>().Length];
-				CollidersCopy = UIToHide[i].GetComponents<Collider2D>();
+				Collider2D[] CollidersCopy = UIToHide[i].GetComponents<Collider2D>();
 				for(int j = 0; j < CollidersCopy.Length; j++) {
 					m_Colliders.Add(CollidersCopy[j]);
 				}
 			}
 
-			SpriteRenderer Rendethisr = UIToHide[i].GetComponent<SpriteRenderer>();
-			if(Rendethisr != null) {
-				m_Renders.Add(Rendethisr);
+			SpriteRenderer itemRenderer = UIToHide[i].GetComponent<SpriteRenderer>();
+			if(itemRenderer != null) {
+				m_Renders.Add(itemRenderer);
 			}
 		}
 	}
