@@ -89,8 +89,8 @@ public class KeyPinManager : MonoBehaviour
                 // Gives distinct digits from 0 to 8, because the upper bound of Random.Range is
                 // exclusive and repeats are rejected. For example, three slots might produce [4,
                 // 0, 7].
-                int nInt = GetRandomIndex(l_KeyDigits, 9);
-                l_KeyDigits.Add(nInt);
+                int digit = GetRandomIndex(l_KeyDigits, 9);
+                l_KeyDigits.Add(digit);
             }
 
             Initialize(_Digits, l_KeyDigits);
@@ -124,19 +124,18 @@ public class KeyPinManager : MonoBehaviour
     /// Sets up one puzzle: the code, the shuffled digit buttons and the visible slots. It can be
     /// called again, because every button and slot is re-enabled before the unused ones are hidden.
     /// </summary>
-    public void Initialize(KeyPinDigit m_KeyDigits, List<int> values)
+    public void Initialize(KeyPinDigit keyDigits, List<int> values)
     {
-        KeyPinDigit m_LocalKeyDigits = m_KeyDigits;
         m_CurrentSlotsIndex = 0;
-        KeyPinSlot m_LocalKeyLength;
+        KeyPinSlot keyLength;
 
         // Any count other than 1 or 2 is shown as three slots.
         if (values.Count == 1)
-            m_LocalKeyLength = KeyPinSlot.OneSlot;
+            keyLength = KeyPinSlot.OneSlot;
         else if (values.Count == 2)
-            m_LocalKeyLength = KeyPinSlot.TwoSlot;
+            keyLength = KeyPinSlot.TwoSlot;
         else
-            m_LocalKeyLength = KeyPinSlot.ThirdSlot;
+            keyLength = KeyPinSlot.ThirdSlot;
 
         // The code is copied, so later changes to the caller's list do not affect this puzzle.
         m_CurrentSlots = new List<int>();
@@ -145,16 +144,16 @@ public class KeyPinManager : MonoBehaviour
             m_CurrentSlots.Add(values[i]);
         }
         
-        List<int> DigitDixeList = bw_GameManager.instance.GetPinDigitList(m_LocalKeyDigits, values);
+        List<int> DigitList = bw_GameManager.instance.GetPinDigitList(keyDigits, values);
         List<int> RandomList = new List<int>();
 
         // RandomList becomes a random permutation of 0..Count-1 and only decides the order of the
-        // buttons. For example, DigitDixeList [2, 5, 7, 9] with RandomList [3, 0, 2, 1] labels the
+        // buttons. For example, DigitList [2, 5, 7, 9] with RandomList [3, 0, 2, 1] labels the
         // buttons 9, 2, 7, 5.
-        for (int i = 0; i < DigitDixeList.Count; i++)
+        for (int i = 0; i < DigitList.Count; i++)
         {
-            int nInt = GetRandomIndex(RandomList, DigitDixeList.Count);
-            RandomList.Add(nInt);
+            int index = GetRandomIndex(RandomList, DigitList.Count);
+            RandomList.Add(index);
         }
 
         // Cyan marks the slot currently being guessed, and the first slot is always guessed first.
@@ -171,9 +170,9 @@ public class KeyPinManager : MonoBehaviour
         m_DigitBtn[8].gameObject.SetActive(true);
         m_DigitBtn[9].gameObject.SetActive(true);
 
-        // Each branch reads as many entries as it shows buttons, so DigitDixeList must hold at
+        // Each branch reads as many entries as it shows buttons, so DigitList must hold at
         // least that many.
-        if (m_LocalKeyDigits == KeyPinDigit.FourDigit)
+        if (keyDigits == KeyPinDigit.FourDigit)
         {
             m_DigitBtn[4].gameObject.SetActive(false);
             m_DigitBtn[5].gameObject.SetActive(false);
@@ -182,16 +181,16 @@ public class KeyPinManager : MonoBehaviour
             m_DigitBtn[8].gameObject.SetActive(false);
             m_DigitBtn[9].gameObject.SetActive(false);
 
-            m_DigitBtn[0].m_Lbl.text = DigitDixeList[RandomList[0]].ToString();
-            m_DigitBtn[0].init(this, DigitDixeList[RandomList[0]]);
-            m_DigitBtn[1].m_Lbl.text = DigitDixeList[RandomList[1]].ToString();
-            m_DigitBtn[1].init(this, DigitDixeList[RandomList[1]]);
-            m_DigitBtn[2].m_Lbl.text = DigitDixeList[RandomList[2]].ToString();
-            m_DigitBtn[2].init(this, DigitDixeList[RandomList[2]]);
-            m_DigitBtn[3].m_Lbl.text = DigitDixeList[RandomList[3]].ToString();
-            m_DigitBtn[3].init(this, DigitDixeList[RandomList[3]]);
+            m_DigitBtn[0].m_Lbl.text = DigitList[RandomList[0]].ToString();
+            m_DigitBtn[0].init(this, DigitList[RandomList[0]]);
+            m_DigitBtn[1].m_Lbl.text = DigitList[RandomList[1]].ToString();
+            m_DigitBtn[1].init(this, DigitList[RandomList[1]]);
+            m_DigitBtn[2].m_Lbl.text = DigitList[RandomList[2]].ToString();
+            m_DigitBtn[2].init(this, DigitList[RandomList[2]]);
+            m_DigitBtn[3].m_Lbl.text = DigitList[RandomList[3]].ToString();
+            m_DigitBtn[3].init(this, DigitList[RandomList[3]]);
         }
-        else if (m_LocalKeyDigits == KeyPinDigit.FiveDigit)
+        else if (keyDigits == KeyPinDigit.FiveDigit)
         {
             m_DigitBtn[5].gameObject.SetActive(false);
             m_DigitBtn[6].gameObject.SetActive(false);
@@ -199,136 +198,136 @@ public class KeyPinManager : MonoBehaviour
             m_DigitBtn[8].gameObject.SetActive(false);
             m_DigitBtn[9].gameObject.SetActive(false);
 
-            m_DigitBtn[0].m_Lbl.text = DigitDixeList[RandomList[0]].ToString();
-            m_DigitBtn[0].init(this, DigitDixeList[RandomList[0]]);
-            m_DigitBtn[1].m_Lbl.text = DigitDixeList[RandomList[1]].ToString();
-            m_DigitBtn[1].init(this, DigitDixeList[RandomList[1]]);
-            m_DigitBtn[2].m_Lbl.text = DigitDixeList[RandomList[2]].ToString();
-            m_DigitBtn[2].init(this, DigitDixeList[RandomList[2]]);
-            m_DigitBtn[3].m_Lbl.text = DigitDixeList[RandomList[3]].ToString();
-            m_DigitBtn[3].init(this, DigitDixeList[RandomList[3]]);
-            m_DigitBtn[4].m_Lbl.text = DigitDixeList[RandomList[4]].ToString();
-            m_DigitBtn[4].init(this, DigitDixeList[RandomList[4]]);
+            m_DigitBtn[0].m_Lbl.text = DigitList[RandomList[0]].ToString();
+            m_DigitBtn[0].init(this, DigitList[RandomList[0]]);
+            m_DigitBtn[1].m_Lbl.text = DigitList[RandomList[1]].ToString();
+            m_DigitBtn[1].init(this, DigitList[RandomList[1]]);
+            m_DigitBtn[2].m_Lbl.text = DigitList[RandomList[2]].ToString();
+            m_DigitBtn[2].init(this, DigitList[RandomList[2]]);
+            m_DigitBtn[3].m_Lbl.text = DigitList[RandomList[3]].ToString();
+            m_DigitBtn[3].init(this, DigitList[RandomList[3]]);
+            m_DigitBtn[4].m_Lbl.text = DigitList[RandomList[4]].ToString();
+            m_DigitBtn[4].init(this, DigitList[RandomList[4]]);
         }
-        else if (m_LocalKeyDigits == KeyPinDigit.SixDigit)
+        else if (keyDigits == KeyPinDigit.SixDigit)
         {
             m_DigitBtn[6].gameObject.SetActive(false);
             m_DigitBtn[7].gameObject.SetActive(false);
             m_DigitBtn[8].gameObject.SetActive(false);
             m_DigitBtn[9].gameObject.SetActive(false);
 
-            m_DigitBtn[0].m_Lbl.text = DigitDixeList[RandomList[0]].ToString();
-            m_DigitBtn[0].init(this, DigitDixeList[RandomList[0]]);
-            m_DigitBtn[1].m_Lbl.text = DigitDixeList[RandomList[1]].ToString();
-            m_DigitBtn[1].init(this, DigitDixeList[RandomList[1]]);
-            m_DigitBtn[2].m_Lbl.text = DigitDixeList[RandomList[2]].ToString();
-            m_DigitBtn[2].init(this, DigitDixeList[RandomList[2]]);
-            m_DigitBtn[3].m_Lbl.text = DigitDixeList[RandomList[3]].ToString();
-            m_DigitBtn[3].init(this, DigitDixeList[RandomList[3]]);
-            m_DigitBtn[4].m_Lbl.text = DigitDixeList[RandomList[4]].ToString();
-            m_DigitBtn[4].init(this, DigitDixeList[RandomList[4]]);
-            m_DigitBtn[5].m_Lbl.text = DigitDixeList[RandomList[5]].ToString();
-            m_DigitBtn[5].init(this, DigitDixeList[RandomList[5]]);
+            m_DigitBtn[0].m_Lbl.text = DigitList[RandomList[0]].ToString();
+            m_DigitBtn[0].init(this, DigitList[RandomList[0]]);
+            m_DigitBtn[1].m_Lbl.text = DigitList[RandomList[1]].ToString();
+            m_DigitBtn[1].init(this, DigitList[RandomList[1]]);
+            m_DigitBtn[2].m_Lbl.text = DigitList[RandomList[2]].ToString();
+            m_DigitBtn[2].init(this, DigitList[RandomList[2]]);
+            m_DigitBtn[3].m_Lbl.text = DigitList[RandomList[3]].ToString();
+            m_DigitBtn[3].init(this, DigitList[RandomList[3]]);
+            m_DigitBtn[4].m_Lbl.text = DigitList[RandomList[4]].ToString();
+            m_DigitBtn[4].init(this, DigitList[RandomList[4]]);
+            m_DigitBtn[5].m_Lbl.text = DigitList[RandomList[5]].ToString();
+            m_DigitBtn[5].init(this, DigitList[RandomList[5]]);
         }
-        else if (m_LocalKeyDigits == KeyPinDigit.SevenDigit)
+        else if (keyDigits == KeyPinDigit.SevenDigit)
         {
             m_DigitBtn[7].gameObject.SetActive(false);
             m_DigitBtn[8].gameObject.SetActive(false);
             m_DigitBtn[9].gameObject.SetActive(false);
 
-            m_DigitBtn[0].m_Lbl.text = DigitDixeList[RandomList[0]].ToString();
-            m_DigitBtn[0].init(this, DigitDixeList[RandomList[0]]);
-            m_DigitBtn[1].m_Lbl.text = DigitDixeList[RandomList[1]].ToString();
-            m_DigitBtn[1].init(this, DigitDixeList[RandomList[1]]);
-            m_DigitBtn[2].m_Lbl.text = DigitDixeList[RandomList[2]].ToString();
-            m_DigitBtn[2].init(this, DigitDixeList[RandomList[2]]);
-            m_DigitBtn[3].m_Lbl.text = DigitDixeList[RandomList[3]].ToString();
-            m_DigitBtn[3].init(this, DigitDixeList[RandomList[3]]);
-            m_DigitBtn[4].m_Lbl.text = DigitDixeList[RandomList[4]].ToString();
-            m_DigitBtn[4].init(this, DigitDixeList[RandomList[4]]);
-            m_DigitBtn[5].m_Lbl.text = DigitDixeList[RandomList[5]].ToString();
-            m_DigitBtn[5].init(this, DigitDixeList[RandomList[5]]);
-            m_DigitBtn[6].m_Lbl.text = DigitDixeList[RandomList[6]].ToString();
-            m_DigitBtn[6].init(this, DigitDixeList[RandomList[6]]);
+            m_DigitBtn[0].m_Lbl.text = DigitList[RandomList[0]].ToString();
+            m_DigitBtn[0].init(this, DigitList[RandomList[0]]);
+            m_DigitBtn[1].m_Lbl.text = DigitList[RandomList[1]].ToString();
+            m_DigitBtn[1].init(this, DigitList[RandomList[1]]);
+            m_DigitBtn[2].m_Lbl.text = DigitList[RandomList[2]].ToString();
+            m_DigitBtn[2].init(this, DigitList[RandomList[2]]);
+            m_DigitBtn[3].m_Lbl.text = DigitList[RandomList[3]].ToString();
+            m_DigitBtn[3].init(this, DigitList[RandomList[3]]);
+            m_DigitBtn[4].m_Lbl.text = DigitList[RandomList[4]].ToString();
+            m_DigitBtn[4].init(this, DigitList[RandomList[4]]);
+            m_DigitBtn[5].m_Lbl.text = DigitList[RandomList[5]].ToString();
+            m_DigitBtn[5].init(this, DigitList[RandomList[5]]);
+            m_DigitBtn[6].m_Lbl.text = DigitList[RandomList[6]].ToString();
+            m_DigitBtn[6].init(this, DigitList[RandomList[6]]);
         }
-        else if (m_LocalKeyDigits == KeyPinDigit.EightDigit)
+        else if (keyDigits == KeyPinDigit.EightDigit)
         {
             m_DigitBtn[8].gameObject.SetActive(false);
             m_DigitBtn[9].gameObject.SetActive(false);
 
-            m_DigitBtn[0].m_Lbl.text = DigitDixeList[RandomList[0]].ToString();
-            m_DigitBtn[0].init(this, DigitDixeList[RandomList[0]]);
-            m_DigitBtn[1].m_Lbl.text = DigitDixeList[RandomList[1]].ToString();
-            m_DigitBtn[1].init(this, DigitDixeList[RandomList[1]]);
-            m_DigitBtn[2].m_Lbl.text = DigitDixeList[RandomList[2]].ToString();
-            m_DigitBtn[2].init(this, DigitDixeList[RandomList[2]]);
-            m_DigitBtn[3].m_Lbl.text = DigitDixeList[RandomList[3]].ToString();
-            m_DigitBtn[3].init(this, DigitDixeList[RandomList[3]]);
-            m_DigitBtn[4].m_Lbl.text = DigitDixeList[RandomList[4]].ToString();
-            m_DigitBtn[4].init(this, DigitDixeList[RandomList[4]]);
-            m_DigitBtn[5].m_Lbl.text = DigitDixeList[RandomList[5]].ToString();
-            m_DigitBtn[5].init(this, DigitDixeList[RandomList[5]]);
-            m_DigitBtn[6].m_Lbl.text = DigitDixeList[RandomList[6]].ToString();
-            m_DigitBtn[6].init(this, DigitDixeList[RandomList[6]]);
-            m_DigitBtn[7].m_Lbl.text = DigitDixeList[RandomList[7]].ToString();
-            m_DigitBtn[7].init(this, DigitDixeList[RandomList[7]]);
+            m_DigitBtn[0].m_Lbl.text = DigitList[RandomList[0]].ToString();
+            m_DigitBtn[0].init(this, DigitList[RandomList[0]]);
+            m_DigitBtn[1].m_Lbl.text = DigitList[RandomList[1]].ToString();
+            m_DigitBtn[1].init(this, DigitList[RandomList[1]]);
+            m_DigitBtn[2].m_Lbl.text = DigitList[RandomList[2]].ToString();
+            m_DigitBtn[2].init(this, DigitList[RandomList[2]]);
+            m_DigitBtn[3].m_Lbl.text = DigitList[RandomList[3]].ToString();
+            m_DigitBtn[3].init(this, DigitList[RandomList[3]]);
+            m_DigitBtn[4].m_Lbl.text = DigitList[RandomList[4]].ToString();
+            m_DigitBtn[4].init(this, DigitList[RandomList[4]]);
+            m_DigitBtn[5].m_Lbl.text = DigitList[RandomList[5]].ToString();
+            m_DigitBtn[5].init(this, DigitList[RandomList[5]]);
+            m_DigitBtn[6].m_Lbl.text = DigitList[RandomList[6]].ToString();
+            m_DigitBtn[6].init(this, DigitList[RandomList[6]]);
+            m_DigitBtn[7].m_Lbl.text = DigitList[RandomList[7]].ToString();
+            m_DigitBtn[7].init(this, DigitList[RandomList[7]]);
         }
-        else if (m_LocalKeyDigits == KeyPinDigit.NineDigit)
+        else if (keyDigits == KeyPinDigit.NineDigit)
         {
             m_DigitBtn[9].gameObject.SetActive(false);
 
-            m_DigitBtn[0].m_Lbl.text = DigitDixeList[RandomList[0]].ToString();
-            m_DigitBtn[0].init(this, DigitDixeList[RandomList[0]]);
-            m_DigitBtn[1].m_Lbl.text = DigitDixeList[RandomList[1]].ToString();
-            m_DigitBtn[1].init(this, DigitDixeList[RandomList[1]]);
-            m_DigitBtn[2].m_Lbl.text = DigitDixeList[RandomList[2]].ToString();
-            m_DigitBtn[2].init(this, DigitDixeList[RandomList[2]]);
-            m_DigitBtn[3].m_Lbl.text = DigitDixeList[RandomList[3]].ToString();
-            m_DigitBtn[3].init(this, DigitDixeList[RandomList[3]]);
-            m_DigitBtn[4].m_Lbl.text = DigitDixeList[RandomList[4]].ToString();
-            m_DigitBtn[4].init(this, DigitDixeList[RandomList[4]]);
-            m_DigitBtn[5].m_Lbl.text = DigitDixeList[RandomList[5]].ToString();
-            m_DigitBtn[5].init(this, DigitDixeList[RandomList[5]]);
-            m_DigitBtn[6].m_Lbl.text = DigitDixeList[RandomList[6]].ToString();
-            m_DigitBtn[6].init(this, DigitDixeList[RandomList[6]]);
-            m_DigitBtn[7].m_Lbl.text = DigitDixeList[RandomList[7]].ToString();
-            m_DigitBtn[7].init(this, DigitDixeList[RandomList[7]]);
-            m_DigitBtn[8].m_Lbl.text = DigitDixeList[RandomList[8]].ToString();
-            m_DigitBtn[8].init(this, DigitDixeList[RandomList[8]]);
+            m_DigitBtn[0].m_Lbl.text = DigitList[RandomList[0]].ToString();
+            m_DigitBtn[0].init(this, DigitList[RandomList[0]]);
+            m_DigitBtn[1].m_Lbl.text = DigitList[RandomList[1]].ToString();
+            m_DigitBtn[1].init(this, DigitList[RandomList[1]]);
+            m_DigitBtn[2].m_Lbl.text = DigitList[RandomList[2]].ToString();
+            m_DigitBtn[2].init(this, DigitList[RandomList[2]]);
+            m_DigitBtn[3].m_Lbl.text = DigitList[RandomList[3]].ToString();
+            m_DigitBtn[3].init(this, DigitList[RandomList[3]]);
+            m_DigitBtn[4].m_Lbl.text = DigitList[RandomList[4]].ToString();
+            m_DigitBtn[4].init(this, DigitList[RandomList[4]]);
+            m_DigitBtn[5].m_Lbl.text = DigitList[RandomList[5]].ToString();
+            m_DigitBtn[5].init(this, DigitList[RandomList[5]]);
+            m_DigitBtn[6].m_Lbl.text = DigitList[RandomList[6]].ToString();
+            m_DigitBtn[6].init(this, DigitList[RandomList[6]]);
+            m_DigitBtn[7].m_Lbl.text = DigitList[RandomList[7]].ToString();
+            m_DigitBtn[7].init(this, DigitList[RandomList[7]]);
+            m_DigitBtn[8].m_Lbl.text = DigitList[RandomList[8]].ToString();
+            m_DigitBtn[8].init(this, DigitList[RandomList[8]]);
         }
         else
         {
-            m_DigitBtn[0].m_Lbl.text = DigitDixeList[RandomList[0]].ToString();
-            m_DigitBtn[0].init(this, DigitDixeList[RandomList[0]]);
-            m_DigitBtn[1].m_Lbl.text = DigitDixeList[RandomList[1]].ToString();
-            m_DigitBtn[1].init(this, DigitDixeList[RandomList[1]]);
-            m_DigitBtn[2].m_Lbl.text = DigitDixeList[RandomList[2]].ToString();
-            m_DigitBtn[2].init(this, DigitDixeList[RandomList[2]]);
-            m_DigitBtn[3].m_Lbl.text = DigitDixeList[RandomList[3]].ToString();
-            m_DigitBtn[3].init(this, DigitDixeList[RandomList[3]]);
-            m_DigitBtn[4].m_Lbl.text = DigitDixeList[RandomList[4]].ToString();
-            m_DigitBtn[4].init(this, DigitDixeList[RandomList[4]]);
-            m_DigitBtn[5].m_Lbl.text = DigitDixeList[RandomList[5]].ToString();
-            m_DigitBtn[5].init(this, DigitDixeList[RandomList[5]]);
-            m_DigitBtn[6].m_Lbl.text = DigitDixeList[RandomList[6]].ToString();
-            m_DigitBtn[6].init(this, DigitDixeList[RandomList[6]]);
-            m_DigitBtn[7].m_Lbl.text = DigitDixeList[RandomList[7]].ToString();
-            m_DigitBtn[7].init(this, DigitDixeList[RandomList[7]]);
-            m_DigitBtn[8].m_Lbl.text = DigitDixeList[RandomList[8]].ToString();
-            m_DigitBtn[8].init(this, DigitDixeList[RandomList[8]]);
-            m_DigitBtn[9].m_Lbl.text = DigitDixeList[RandomList[9]].ToString();
-            m_DigitBtn[9].init(this, DigitDixeList[RandomList[9]]);
+            m_DigitBtn[0].m_Lbl.text = DigitList[RandomList[0]].ToString();
+            m_DigitBtn[0].init(this, DigitList[RandomList[0]]);
+            m_DigitBtn[1].m_Lbl.text = DigitList[RandomList[1]].ToString();
+            m_DigitBtn[1].init(this, DigitList[RandomList[1]]);
+            m_DigitBtn[2].m_Lbl.text = DigitList[RandomList[2]].ToString();
+            m_DigitBtn[2].init(this, DigitList[RandomList[2]]);
+            m_DigitBtn[3].m_Lbl.text = DigitList[RandomList[3]].ToString();
+            m_DigitBtn[3].init(this, DigitList[RandomList[3]]);
+            m_DigitBtn[4].m_Lbl.text = DigitList[RandomList[4]].ToString();
+            m_DigitBtn[4].init(this, DigitList[RandomList[4]]);
+            m_DigitBtn[5].m_Lbl.text = DigitList[RandomList[5]].ToString();
+            m_DigitBtn[5].init(this, DigitList[RandomList[5]]);
+            m_DigitBtn[6].m_Lbl.text = DigitList[RandomList[6]].ToString();
+            m_DigitBtn[6].init(this, DigitList[RandomList[6]]);
+            m_DigitBtn[7].m_Lbl.text = DigitList[RandomList[7]].ToString();
+            m_DigitBtn[7].init(this, DigitList[RandomList[7]]);
+            m_DigitBtn[8].m_Lbl.text = DigitList[RandomList[8]].ToString();
+            m_DigitBtn[8].init(this, DigitList[RandomList[8]]);
+            m_DigitBtn[9].m_Lbl.text = DigitList[RandomList[9]].ToString();
+            m_DigitBtn[9].init(this, DigitList[RandomList[9]]);
         }
 
         m_Slot1Obj.SetActive(true);
         m_Slot2Obj.SetActive(true);
         m_Slot3Obj.SetActive(true);
-        if (m_LocalKeyLength == KeyPinSlot.OneSlot)
+        if (keyLength == KeyPinSlot.OneSlot)
         {
             m_Slot2Obj.SetActive(false);
             m_Slot3Obj.SetActive(false);
         }
-        else if (m_LocalKeyLength == KeyPinSlot.TwoSlot)
+        else if (keyLength == KeyPinSlot.TwoSlot)
         {
             m_Slot3Obj.SetActive(false);
         }
