@@ -48,7 +48,7 @@ public class MainMenuManager : MonoBehaviour {
 
     private List<MissionRowItem> MissionRowItems = new List<MissionRowItem>();
 
-    private int kebutuhangem;
+    private int m_NeededGems;
 
     void OnEnable() {
         StageEditorManager.onNewDungeonDataCreated += OnNewDungeonDataCreated;
@@ -243,7 +243,7 @@ public class MainMenuManager : MonoBehaviour {
 
             WWWForm form = new WWWForm();
             form.AddField("id", userID);
-            form.AddField("name", Steamworks.SteamFriends.GetPersonaName().ToString());
+            form.AddField("name", Steamworks.SteamFriends.GetPersonaName());
             WWW download = new WWW(url, form);
             yield return download;
 
@@ -478,24 +478,24 @@ public class MainMenuManager : MonoBehaviour {
     }
 
     public BattleLogItems InstantiateRaidedLog(BattleLogItemHolder bLogHolder) {
-        GameObject DashItemObj = Instantiate(m_UI.m_DefenseLogPrefab, m_UI.m_RaidedLogParent.position, Quaternion.identity) as GameObject;
-        DashItemObj.transform.SetParent(m_UI.m_RaidedLogParent, false);
+        GameObject LogItemObj = Instantiate(m_UI.m_DefenseLogPrefab, m_UI.m_RaidedLogParent.position, Quaternion.identity);
+        LogItemObj.transform.SetParent(m_UI.m_RaidedLogParent, false);
 
-        BattleLogItems DashItem = DashItemObj.GetComponent<BattleLogItems>();
-        m_RaidedLogObject.Add(DashItem);
-        DashItem.Initialize(this, bLogHolder);
+        BattleLogItems LogItem = LogItemObj.GetComponent<BattleLogItems>();
+        m_RaidedLogObject.Add(LogItem);
+        LogItem.Initialize(this, bLogHolder);
         quanenex.SoundManager.instance.PlayOneShot(quanenex.SoundManager.instance.m_Notification);
         m_UI.m_RaidedLogPanel.SetActive(true);
-        return DashItem;
+        return LogItem;
     }
 
     public void InstantiateBattleLog(BattleLogItemHolder bLogHolder) {
-        GameObject DashItemObj = Instantiate(m_UI.m_DefenseLogPrefab, m_UI.m_DefenseLogParent.position, Quaternion.identity) as GameObject;
-        DashItemObj.transform.SetParent(m_UI.m_DefenseLogParent, false);
+        GameObject LogItemObj = Instantiate(m_UI.m_DefenseLogPrefab, m_UI.m_DefenseLogParent.position, Quaternion.identity);
+        LogItemObj.transform.SetParent(m_UI.m_DefenseLogParent, false);
 
-        BattleLogItems DashItem = DashItemObj.GetComponent<BattleLogItems>();
-        m_BattleLogObject.Add(DashItem);
-        DashItem.Initialize(this, bLogHolder);
+        BattleLogItems LogItem = LogItemObj.GetComponent<BattleLogItems>();
+        m_BattleLogObject.Add(LogItem);
+        LogItem.Initialize(this, bLogHolder);
     }
 
     public void CloseRaidedLog() {
@@ -610,7 +610,7 @@ public class MainMenuManager : MonoBehaviour {
         if (newMission == null)
             return;
         for (int i = 0; i < newMission.m_Missions.Count; i++) {
-            GameObject MissionRowObj = Instantiate(m_UI.m_MissionRowPrefab, m_UI.m_MissionRowParent.position, Quaternion.identity) as GameObject;
+            GameObject MissionRowObj = Instantiate(m_UI.m_MissionRowPrefab, m_UI.m_MissionRowParent.position, Quaternion.identity);
             MissionRowObj.transform.SetParent(m_UI.m_MissionRowParent, false);
 
             MissionRowItem MissionRow = MissionRowObj.GetComponent<MissionRowItem>();
@@ -664,8 +664,8 @@ public class MainMenuManager : MonoBehaviour {
 
         bool isMissionGroupCompleted = bw_GameManager.instance.CheckMissionGroupCompleted();
         if (isMissionGroupCompleted) {
-            bool compete = bw_GameManager.instance.CompleteMissionGroup();
-            if (compete) {
+            bool completed = bw_GameManager.instance.CompleteMissionGroup();
+            if (completed) {
                 quanenex.SoundManager.instance.PlayOneShot(quanenex.SoundManager.instance.m_KeySuccess);
                 for (int i = MissionRowItems.Count - 1; i >= 0; i--) {
                     Destroy(MissionRowItems[i].gameObject);
@@ -710,15 +710,15 @@ public class MainMenuManager : MonoBehaviour {
         }
         else {
             quanenex.SoundManager.instance.PlayOneShot(quanenex.SoundManager.instance.m_KeyWrong);
-            int gold = m_SelectedTrapCostToBuy - (int)bw_GameManager.instance.GetGolds();
-            kebutuhangem = (int)Mathf.CeilToInt(gold / 1000f);
-            m_UI.m_NotEnoughCoinButton.text = kebutuhangem + " GEMS";
+            int missingGold = m_SelectedTrapCostToBuy - bw_GameManager.instance.GetGolds();
+            m_NeededGems = Mathf.CeilToInt(missingGold / 1000f);
+            m_UI.m_NotEnoughCoinButton.text = m_NeededGems + " GEMS";
             m_UI.m_NotEnoughCoinPanel.SetActive(true);
         }
     }
 
     public void m_BuyTrapWithGem() {
-        bool success = bw_GameManager.instance.BuyTrapWithGems(m_SelectedTrapIDToBuy, kebutuhangem);
+        bool success = bw_GameManager.instance.BuyTrapWithGems(m_SelectedTrapIDToBuy, m_NeededGems);
 
         if (success == true) {
             NotificationManager.instance.ShowNotification(NotificationManager.instance.m_BuyTrapComplete, "Buy Success");
