@@ -22,10 +22,10 @@ public class StageEditorItemHandles : MonoBehaviour {
 	}
 	
 	void OnMouseDown() {
-		Vector3 mouseScreen = InStageEditorManager.instance.m_MainCamera.ScreenToWorldPoint(Input.mousePosition);
+		Vector3 mouseWorld = InStageEditorManager.instance.m_MainCamera.ScreenToWorldPoint(Input.mousePosition);
 		// Keeps the grab point under the finger so the handle does not jump to the touch position
 		// when a drag starts.
-		m_TouchOffset = transform.localPosition - mouseScreen;
+		m_TouchOffset = transform.localPosition - mouseWorld;
 		
 		// Stays set for the whole drag until OnMouseUp clears it.
 		InStageEditorManager.instance.DraggingObject = true;
@@ -46,33 +46,33 @@ public class StageEditorItemHandles : MonoBehaviour {
 		// them round to the nearest step and force y to 0. The 270 and 90 cases read the pointer's
 		// y, and the 180 and 270 cases negate the result.
 		if(transform.parent.rotation.eulerAngles.z < 1 || transform.parent.rotation.eulerAngles.z > 359) {
-			Vector3 mouseScreenPosition = InStageEditorManager.instance.m_MainCamera.ScreenToWorldPoint(Input.mousePosition);
-			transform.localPosition = mouseScreenPosition + m_TouchOffset;
+			Vector3 mouseWorldPosition = InStageEditorManager.instance.m_MainCamera.ScreenToWorldPoint(Input.mousePosition);
+			transform.localPosition = mouseWorldPosition + m_TouchOffset;
 			
-			Vector3 mouseWorldPosition = transform.localPosition;
-			transform.localPosition = new Vector3(Mathf.Round((float)mouseWorldPosition.x/GridSnapSizeX)*GridSnapSizeX, 0,
-			                                      Mathf.Round((float)mouseWorldPosition.z/GridSnapSizeX)*GridSnapSizeX);
+			Vector3 handlePosition = transform.localPosition;
+			transform.localPosition = new Vector3(Mathf.Round(handlePosition.x/GridSnapSizeX)*GridSnapSizeX, 0,
+			                                      Mathf.Round(handlePosition.z/GridSnapSizeX)*GridSnapSizeX);
 		} else if(transform.rotation.eulerAngles.z > 179 && transform.rotation.eulerAngles.z < 181) {
-			Vector3 mouseScreenPosition = InStageEditorManager.instance.m_MainCamera.ScreenToWorldPoint(Input.mousePosition);
-			transform.localPosition = mouseScreenPosition + m_TouchOffset;
+			Vector3 mouseWorldPosition = InStageEditorManager.instance.m_MainCamera.ScreenToWorldPoint(Input.mousePosition);
+			transform.localPosition = mouseWorldPosition + m_TouchOffset;
 			
-			Vector3 mouseWorldPosition = transform.localPosition;
-			transform.localPosition = new Vector3(Mathf.Round((float)mouseWorldPosition.x/GridSnapSizeX)*GridSnapSizeX*-1, 0,
-			                                      Mathf.Round((float)mouseWorldPosition.z/GridSnapSizeX)*GridSnapSizeX);
+			Vector3 handlePosition = transform.localPosition;
+			transform.localPosition = new Vector3(Mathf.Round(handlePosition.x/GridSnapSizeX)*GridSnapSizeX*-1, 0,
+			                                      Mathf.Round(handlePosition.z/GridSnapSizeX)*GridSnapSizeX);
 		} else if(transform.parent.rotation.eulerAngles.z > 269 && transform.parent.rotation.eulerAngles.z < 271) {
-			Vector3 mouseScreenPosition = InStageEditorManager.instance.m_MainCamera.ScreenToWorldPoint(Input.mousePosition);
-			transform.localPosition = mouseScreenPosition + m_TouchOffset;
+			Vector3 mouseWorldPosition = InStageEditorManager.instance.m_MainCamera.ScreenToWorldPoint(Input.mousePosition);
+			transform.localPosition = mouseWorldPosition + m_TouchOffset;
 			
-			Vector3 mouseWorldPosition = transform.localPosition;
-			transform.localPosition = new Vector3(Mathf.Round((float)mouseWorldPosition.y/GridSnapSizeY)*GridSnapSizeY*-1, 0,
-			                                      Mathf.Round((float)mouseWorldPosition.z/GridSnapSizeY)*GridSnapSizeY);
+			Vector3 handlePosition = transform.localPosition;
+			transform.localPosition = new Vector3(Mathf.Round(handlePosition.y/GridSnapSizeY)*GridSnapSizeY*-1, 0,
+			                                      Mathf.Round(handlePosition.z/GridSnapSizeY)*GridSnapSizeY);
 		} else if(transform.rotation.eulerAngles.z > 89 && transform.rotation.eulerAngles.z < 91) {
-			Vector3 mouseScreenPosition = InStageEditorManager.instance.m_MainCamera.ScreenToWorldPoint(Input.mousePosition);
-			transform.localPosition = mouseScreenPosition + m_TouchOffset;
+			Vector3 mouseWorldPosition = InStageEditorManager.instance.m_MainCamera.ScreenToWorldPoint(Input.mousePosition);
+			transform.localPosition = mouseWorldPosition + m_TouchOffset;
 			
-			Vector3 mouseWorldPosition = transform.localPosition;
-			transform.localPosition = new Vector3(Mathf.Round((float)mouseWorldPosition.y/GridSnapSizeY)*GridSnapSizeY, 0,
-			                                      Mathf.Round((float)mouseWorldPosition.z/GridSnapSizeY)*GridSnapSizeY);
+			Vector3 handlePosition = transform.localPosition;
+			transform.localPosition = new Vector3(Mathf.Round(handlePosition.y/GridSnapSizeY)*GridSnapSizeY, 0,
+			                                      Mathf.Round(handlePosition.z/GridSnapSizeY)*GridSnapSizeY);
 		}
 		
 		// Right handles stay between 1 and 21 local units and left ones between -21 and -1, so
