@@ -27,13 +27,13 @@ public class PlatformEditorUIItem : MonoBehaviour, IBeginDragHandler, IDragHandl
             // the new spawn.
             if (InStageEditorManager.instance.SelectedObject != null) {
                 if (InStageEditorManager.instance.SelectedObject.sortingLayerName == "Light" || InStageEditorManager.instance.SelectedObject.sortingLayerName == "UI") {
-                    Color colori = InStageEditorManager.instance.SelectedObject.color;
-                    InStageEditorManager.instance.SelectedObject.color = new Color(colori.r, colori.g, colori.b, 0.85f);
+                    Color color = InStageEditorManager.instance.SelectedObject.color;
+                    InStageEditorManager.instance.SelectedObject.color = new Color(color.r, color.g, color.b, 0.85f);
                 }
                 else {
-                    Color colori = InStageEditorManager.instance.SelectedObject.color;
+                    Color color = InStageEditorManager.instance.SelectedObject.color;
                     if (InStageEditorManager.instance.SelectedObjectItem.m_CanChangeColor) {
-                        InStageEditorManager.instance.SelectedObject.color = new Color(colori.r, colori.g, colori.b, 1f);
+                        InStageEditorManager.instance.SelectedObject.color = new Color(color.r, color.g, color.b, 1f);
                     }
                     else {
                         InStageEditorManager.instance.SelectedObject.color = new Color(1f, 1f, 1f, 1f);
@@ -43,7 +43,7 @@ public class PlatformEditorUIItem : MonoBehaviour, IBeginDragHandler, IDragHandl
 
             PlatformEditorItem item = m_spawnedPrefab.GetComponent<PlatformEditorItem>();
 
-            SpriteRenderer render = new SpriteRenderer();
+            SpriteRenderer render;
             if (item.m_Render == null) {
                 render = m_spawnedPrefab.GetComponent<SpriteRenderer>();
             }
