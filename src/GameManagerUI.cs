@@ -91,7 +91,7 @@ public class GameManagerUI : MonoBehaviour {
     }
 
     public void SpawnHealthDecrease(Vector3 pos) {
-		GameObject go = Instantiate(m_HealthDecreasePrefab, pos, Quaternion.identity) as GameObject;
+		GameObject go = Instantiate(m_HealthDecreasePrefab, pos, Quaternion.identity);
 		// Passing false keeps pos as the local position under the UI parent, so pos is read in
 		// that parent's space.
 		go.transform.SetParent(m_SpawnedUIParent, false);

@@ -67,8 +67,7 @@ public class PVPDungeonBuilder : MonoBehaviour {
 	}
 	
 	public void LoadOpponentDungeon(){
-		CustomStageData theData = new CustomStageData();
-		theData = StageEditorManager.instance.GetStageDataFromString(StageEditorManager.instance.GetPVPOpponentDungeonData());
+		CustomStageData theData = StageEditorManager.instance.GetStageDataFromString(StageEditorManager.instance.GetPVPOpponentDungeonData());
 		StartText.text = "Lvl " + StageEditorManager.instance.GetPVPOpponentLevel() + "\n" + StageEditorManager.instance.GetPVPOpponentName()  + " Dungeon \n Click To Start";
         InstantiateLoadedDungeon(theData);
 	}
@@ -90,7 +89,7 @@ public class PVPDungeonBuilder : MonoBehaviour {
 			if(theitem == null || theitem.m_PVPPrefab == null){
 				continue;
 			}
-			GameObject theInstantiatedobject = Instantiate(theitem.m_PVPPrefab, new Vector3(theData.m_PlatformData[i].m_PositionX,theData.m_PlatformData[i].m_positionY,0), Quaternion.identity) as GameObject;
+			GameObject theInstantiatedobject = Instantiate(theitem.m_PVPPrefab, new Vector3(theData.m_PlatformData[i].m_PositionX,theData.m_PlatformData[i].m_positionY,0), Quaternion.identity);
 			PVPPlatformItem spawnedItem      = theInstantiatedobject.GetComponent<PVPPlatformItem>();
 			if(spawnedItem == null){
 				Destroy(theInstantiatedobject);

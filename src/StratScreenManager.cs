@@ -51,8 +51,7 @@ public class StratScreenManager : MonoBehaviour {
 		
 		m_Title.SetActive(false);
 		
-		AsyncOperation _async = new AsyncOperation ();
-        _async = SceneManager.LoadSceneAsync (sceneToLoad, LoadSceneMode.Single);
+		AsyncOperation _async = SceneManager.LoadSceneAsync (sceneToLoad, LoadSceneMode.Single);
         // The active scene is switched only after the load has finished.
         while (!_async.isDone) {
             yield return null;
