@@ -172,9 +172,6 @@ namespace MoreMountains.CorgiEngine
 
         public virtual bool ReduceHealth()
         {
-            bool res = false;
-
-            res = true;
             //player die
             if(onPlayerDies != null)
             {
@@ -211,13 +208,11 @@ namespace MoreMountains.CorgiEngine
 
                 m_UI.m_TreasureCoin.text = CoinsReward.ToString();
 
-                float healthAmmount = m_Health * 0.01f;
-
                 // updates the slider
-                m_UI.m_PlayerHealthBar.fillAmount = healthAmmount;
+                m_UI.m_PlayerHealthBar.fillAmount = m_Health * 0.01f;
             }
 
-            return res;
+            return true;
         }
 
         public virtual void GameComplete()
