@@ -58,25 +58,21 @@ public class PVPPlatformItem : MonoBehaviour
         Vector2 left = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 right = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
-        RaycastHit2D _leftHit = new RaycastHit2D();
-        RaycastHit2D _rightHit = new RaycastHit2D();
-        RaycastHit2D _bottomHit = new RaycastHit2D();
-        RaycastHit2D _topHit = new RaycastHit2D();
 
         // Both ray origins end up at the collider centre, because the tolerance is added at the
         // bottom and taken off at the top. For example, yMin 0, yMax 1 and tolerance 0.1 give 0.1
         // and 0.9, whose midpoint is 0.5.
-        Vector2 x = Vector2.Lerp(left, right, 0.5f);
-        Vector2 y = Vector2.Lerp(leftBottom, top, 0.5f);
+        Vector2 verticalRayOrigin = Vector2.Lerp(left, right, 0.5f);
+        Vector2 sideRayOrigin = Vector2.Lerp(leftBottom, top, 0.5f);
 
         // _leftHit looks toward +x and _rightHit toward -x. So _checkLeft means a neighbour on the
         // right, and it pairs with the left-end sprites. Likewise a hit below selects top sprites
         // and a hit above selects bottom ones. From the centre of a 1×1 collider, the 1.5 length
         // reaches 1 unit past the edge, across a whole adjacent tile of that size.
-        _leftHit = MMDebug.RayCast(y, 1f * Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_WaterDetect.m_LayerMask, Color.cyan, true);
-        _rightHit = MMDebug.RayCast(y, -1f * Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_WaterDetect.m_LayerMask, Color.cyan, true);
-        _bottomHit = MMDebug.RayCast(x, -Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_WaterDetect.m_LayerMask, Color.blue, true);
-        _topHit = MMDebug.RayCast(x, Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_WaterDetect.m_LayerMask, Color.green, true);
+        RaycastHit2D _leftHit = MMDebug.RayCast(sideRayOrigin, Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_WaterDetect.m_LayerMask, Color.cyan, true);
+        RaycastHit2D _rightHit = MMDebug.RayCast(sideRayOrigin, -Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_WaterDetect.m_LayerMask, Color.cyan, true);
+        RaycastHit2D _bottomHit = MMDebug.RayCast(verticalRayOrigin, -Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_WaterDetect.m_LayerMask, Color.blue, true);
+        RaycastHit2D _topHit = MMDebug.RayCast(verticalRayOrigin, Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_WaterDetect.m_LayerMask, Color.green, true);
 
         // An unset hit has distance 0, so only a hit beyond the origin counts as a neighbour. With
         // no neighbour on any side, the sprite, face, particles and colour all stay as they were.
@@ -274,7 +270,7 @@ public class PVPPlatformItem : MonoBehaviour
                 }
             }
 
-            m_Render.color = (new Color(m_Render.color.r,m_Render.color.g,m_Render.color.b, 255));
+            m_Render.color = new Color(m_Render.color.r,m_Render.color.g,m_Render.color.b, 255);
         }
     }
 
@@ -294,21 +290,17 @@ public class PVPPlatformItem : MonoBehaviour
         Vector2 left = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 right = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
-        RaycastHit2D _leftHit = new RaycastHit2D();
-        RaycastHit2D _rightHit = new RaycastHit2D();
-        RaycastHit2D _bottomHit = new RaycastHit2D();
-        RaycastHit2D _topHit = new RaycastHit2D();
 
 
-        Vector2 x = Vector2.Lerp(left, right, 0.5f);
-        Vector2 y = Vector2.Lerp(leftBottom, top, 0.5f);
+        Vector2 verticalRayOrigin = Vector2.Lerp(left, right, 0.5f);
+        Vector2 sideRayOrigin = Vector2.Lerp(leftBottom, top, 0.5f);
 
         // Same ray layout and sprite rules as the water pass, but with the platform detector's
         // mask, tolerance and sprites.
-        _leftHit = MMDebug.RayCast(y, 1f * Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
-        _rightHit = MMDebug.RayCast(y, -1f * Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
-        _bottomHit = MMDebug.RayCast(x, -Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
-        _topHit = MMDebug.RayCast(x, Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
+        RaycastHit2D _leftHit = MMDebug.RayCast(sideRayOrigin, Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+        RaycastHit2D _rightHit = MMDebug.RayCast(sideRayOrigin, -Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+        RaycastHit2D _bottomHit = MMDebug.RayCast(verticalRayOrigin, -Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
+        RaycastHit2D _topHit = MMDebug.RayCast(verticalRayOrigin, Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
 
         if (_leftHit.distance > 0 || _rightHit.distance > 0 || _topHit.distance > 0 || _bottomHit.distance > 0)
         {
@@ -445,18 +437,14 @@ public class PVPPlatformItem : MonoBehaviour
         Vector2 left = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 right = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
-        RaycastHit2D _leftHit = new RaycastHit2D();
-        RaycastHit2D _rightHit = new RaycastHit2D();
-        RaycastHit2D _bottomHit = new RaycastHit2D();
-        RaycastHit2D _topHit = new RaycastHit2D();
 
-        Vector2 x = Vector2.Lerp(left, right, 0.5f);
-        Vector2 y = Vector2.Lerp(leftBottom, top, 0.5f);
+        Vector2 verticalRayOrigin = Vector2.Lerp(left, right, 0.5f);
+        Vector2 sideRayOrigin = Vector2.Lerp(leftBottom, top, 0.5f);
 
-        _leftHit = MMDebug.RayCast(y, 1f * Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
-        _rightHit = MMDebug.RayCast(y, -1f * Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
-        _bottomHit = MMDebug.RayCast(x, -Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
-        _topHit = MMDebug.RayCast(x, Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
+        RaycastHit2D _leftHit = MMDebug.RayCast(sideRayOrigin, Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+        RaycastHit2D _rightHit = MMDebug.RayCast(sideRayOrigin, -Vector2.right, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+        RaycastHit2D _bottomHit = MMDebug.RayCast(verticalRayOrigin, -Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
+        RaycastHit2D _topHit = MMDebug.RayCast(verticalRayOrigin, Vector2.up, 1.5f, PVPDungeonBuilder.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
 
         if (_leftHit.distance > 0 || _rightHit.distance > 0 || _topHit.distance > 0 || _bottomHit.distance > 0)
         {
