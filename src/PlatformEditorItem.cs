@@ -154,29 +154,24 @@ public class PlatformEditorItem : MonoBehaviour
         Vector2 _raycastsStartPositionLeft = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 _raycastsStartPositionRight = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
-        RaycastHit2D _hitLeftOfChar = new RaycastHit2D();
-        RaycastHit2D _hitRightOfChar = new RaycastHit2D();
-        RaycastHit2D _hitBottomOfChar = new RaycastHit2D();
-        RaycastHit2D _hitTopOfChar = new RaycastHit2D();
-        RaycastHit2D _hitBottomOfMiddleChar = new RaycastHit2D();
 
-        Vector2 _lerp = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
+        Vector2 _verticalRayOrigin = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
         // Both ray origins end up at the bounds centre. The tolerance is added at the bottom and
         // taken off at the top, so the midpoint does not move. For example, bounds y from 0 to
         // 1.28 with tolerance 0.1 give 0.1 and 1.18, and their midpoint is 0.64.
-        Vector2 _lerpGround = Vector2.Lerp(_raycastsStartPositionBottom, _raycastsStartPositionTop, 0.5f);
+        Vector2 _sideRayOrigin = Vector2.Lerp(_raycastsStartPositionBottom, _raycastsStartPositionTop, 0.5f);
 
         //Left
-        _hitLeftOfChar = MMDebug.RayCast(_lerpGround, 1 * transform.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+        RaycastHit2D _hitLeftOfChar = MMDebug.RayCast(_sideRayOrigin, transform.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
         //Right
-        _hitRightOfChar = MMDebug.RayCast(_lerpGround, -1 * transform.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+        RaycastHit2D _hitRightOfChar = MMDebug.RayCast(_sideRayOrigin, -transform.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
         //DownMiddle
-        _hitBottomOfChar = MMDebug.RayCast(_lerp, -transform.up, 1.1f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
+        RaycastHit2D _hitBottomOfChar = MMDebug.RayCast(_verticalRayOrigin, -transform.up, 1.1f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
         //TopMiddle
-        _hitTopOfChar = MMDebug.RayCast(_lerp, transform.up, 1.1f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
+        RaycastHit2D _hitTopOfChar = MMDebug.RayCast(_verticalRayOrigin, transform.up, 1.1f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
 
         // This longer 3-unit ray is only used when none of the short rays hit.
-        _hitBottomOfMiddleChar = MMDebug.RayCast(_lerp, -transform.up, 3f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
+        RaycastHit2D _hitBottomOfMiddleChar = MMDebug.RayCast(_verticalRayOrigin, -transform.up, 3f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
 
         // distance > 0 is the hit test, since a default RaycastHit2D and a hit at the ray origin
         // both report 0. Each hit pushes the trap out along its own axes until that surface sits
@@ -216,22 +211,22 @@ public class PlatformEditorItem : MonoBehaviour
             // trap's own up axis onto a world axis.
             if (_hitBottomOfChar.distance > 0)
             {
-                float tempMinSecondJump = 1f - _hitBottomOfChar.distance;
+                float bottomPush = 1f - _hitBottomOfChar.distance;
                 if (right)
                 {
-                    transform.position = new Vector3(transform.position.x, transform.position.y + tempMinSecondJump, transform.position.z);
+                    transform.position = new Vector3(transform.position.x, transform.position.y + bottomPush, transform.position.z);
                 }
                 else if (left)
                 {
-                    transform.position = new Vector3(transform.position.x, transform.position.y - tempMinSecondJump, transform.position.z);
+                    transform.position = new Vector3(transform.position.x, transform.position.y - bottomPush, transform.position.z);
                 }
                 else if (top)
                 {
-                    transform.position = new Vector3(transform.position.x + tempMinSecondJump, transform.position.y, transform.position.z);
+                    transform.position = new Vector3(transform.position.x + bottomPush, transform.position.y, transform.position.z);
                 }
                 else if (bottom)
                 {
-                    transform.position = new Vector3(transform.position.x - tempMinSecondJump, transform.position.y, transform.position.z);
+                    transform.position = new Vector3(transform.position.x - bottomPush, transform.position.y, transform.position.z);
                 }
             }
 
@@ -239,47 +234,47 @@ public class PlatformEditorItem : MonoBehaviour
             {
                 // For example, a wall 0.5 away moves the trap 0.78 the other way, leaving the wall
                 // 1.28 from the centre.
-                float tempObstacleWidthTollerance = 1.28f - _hitLeftOfChar.distance;
+                float sidePush = 1.28f - _hitLeftOfChar.distance;
 
                 if (right)
                 {
-                    transform.position = new Vector3(transform.position.x - tempObstacleWidthTollerance, transform.position.y, transform.position.z);
+                    transform.position = new Vector3(transform.position.x - sidePush, transform.position.y, transform.position.z);
                 }
                 else if (left)
                 {
-                    transform.position = new Vector3(transform.position.x + tempObstacleWidthTollerance, transform.position.y, transform.position.z);
+                    transform.position = new Vector3(transform.position.x + sidePush, transform.position.y, transform.position.z);
                 }
                 else if (top)
                 {
-                    transform.position = new Vector3(transform.position.x, transform.position.y + tempObstacleWidthTollerance, transform.position.z);
+                    transform.position = new Vector3(transform.position.x, transform.position.y + sidePush, transform.position.z);
                 }
                 else if (bottom)
                 {
-                    transform.position = new Vector3(transform.position.x, transform.position.y - tempObstacleWidthTollerance, transform.position.z);
+                    transform.position = new Vector3(transform.position.x, transform.position.y - sidePush, transform.position.z);
                 }
             }
 
 
             if (_hitRightOfChar.distance > 0)
             {
-                float tempObstacleWidthTollerance = 1.28f - _hitRightOfChar.distance;
+                float sidePush = 1.28f - _hitRightOfChar.distance;
 
 
                 if (right)
                 {
-                    transform.position = new Vector3(transform.position.x + tempObstacleWidthTollerance, transform.position.y, transform.position.z);
+                    transform.position = new Vector3(transform.position.x + sidePush, transform.position.y, transform.position.z);
                 }
                 else if (left)
                 {
-                    transform.position = new Vector3(transform.position.x - tempObstacleWidthTollerance, transform.position.y, transform.position.z);
+                    transform.position = new Vector3(transform.position.x - sidePush, transform.position.y, transform.position.z);
                 }
                 else if (top)
                 {
-                    transform.position = new Vector3(transform.position.x, transform.position.y - tempObstacleWidthTollerance, transform.position.z);
+                    transform.position = new Vector3(transform.position.x, transform.position.y - sidePush, transform.position.z);
                 }
                 else if (bottom)
                 {
-                    transform.position = new Vector3(transform.position.x, transform.position.y + tempObstacleWidthTollerance, transform.position.z);
+                    transform.position = new Vector3(transform.position.x, transform.position.y + sidePush, transform.position.z);
                 }
             }
         }
@@ -298,8 +293,8 @@ public class PlatformEditorItem : MonoBehaviour
             // down of 1.4.
             if (_hitBottomOfMiddleChar.distance > 0)
             {
-                float tempMinSecondJump = 1f - _hitBottomOfMiddleChar.distance;
-                transform.position = new Vector3(transform.position.x, transform.position.y + tempMinSecondJump, transform.position.z);
+                float bottomPush = 1f - _hitBottomOfMiddleChar.distance;
+                transform.position = new Vector3(transform.position.x, transform.position.y + bottomPush, transform.position.z);
             }
             else
             {
@@ -323,37 +318,29 @@ public class PlatformEditorItem : MonoBehaviour
         Vector2 _raycastsStartPositionLeft = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 _raycastsStartPositionRight = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
-        RaycastHit2D _hitLeftOfChar = new RaycastHit2D();
-        RaycastHit2D _hitRightOfChar = new RaycastHit2D();
-        RaycastHit2D _hitBottomOfChar = new RaycastHit2D();
-        RaycastHit2D _hitTopOfChar = new RaycastHit2D();
 
-        Vector2 _lerp = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
-        Vector2 _lerpGround = Vector2.Lerp(_raycastsStartPositionBottom, _raycastsStartPositionTop, 0.5f);
+        Vector2 _verticalRayOrigin = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
+        Vector2 _sideRayOrigin = Vector2.Lerp(_raycastsStartPositionBottom, _raycastsStartPositionTop, 0.5f);
 
         //Left
-        _hitLeftOfChar = MMDebug.RayCast(_lerpGround, 1 * Vector2.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+        RaycastHit2D _hitLeftOfChar = MMDebug.RayCast(_sideRayOrigin, Vector2.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
         //Right
-        _hitRightOfChar = MMDebug.RayCast(_lerpGround, -1 * Vector2.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+        RaycastHit2D _hitRightOfChar = MMDebug.RayCast(_sideRayOrigin, -Vector2.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
         //DownMiddle
-        _hitBottomOfChar = MMDebug.RayCast(_lerp, Vector2.down, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
+        RaycastHit2D _hitBottomOfChar = MMDebug.RayCast(_verticalRayOrigin, Vector2.down, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
         //TopMiddle
-        _hitTopOfChar = MMDebug.RayCast(_lerp, Vector2.up, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
+        RaycastHit2D _hitTopOfChar = MMDebug.RayCast(_verticalRayOrigin, Vector2.up, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
 
-        RaycastHit2D _hitLeftOfCharDoor = new RaycastHit2D();
-        RaycastHit2D _hitRightOfCharDoor = new RaycastHit2D();
-        RaycastHit2D _hitBottomOfCharDoor = new RaycastHit2D();
-        RaycastHit2D _hitTopOfCharDoor = new RaycastHit2D();
 
 
         //Left
-        _hitLeftOfCharDoor = MMDebug.RayCast(_lerpGround, 1 * Vector2.right, 1.5f, InStageEditorManager.instance.doorLayerMask, Color.cyan, true);
+        RaycastHit2D _hitLeftOfCharDoor = MMDebug.RayCast(_sideRayOrigin, Vector2.right, 1.5f, InStageEditorManager.instance.doorLayerMask, Color.cyan, true);
         //Right
-        _hitRightOfCharDoor = MMDebug.RayCast(_lerpGround, -1 * Vector2.right, 1.5f, InStageEditorManager.instance.doorLayerMask, Color.cyan, true);
+        RaycastHit2D _hitRightOfCharDoor = MMDebug.RayCast(_sideRayOrigin, -Vector2.right, 1.5f, InStageEditorManager.instance.doorLayerMask, Color.cyan, true);
         //DownMiddle
-        _hitBottomOfCharDoor = MMDebug.RayCast(_lerp, Vector2.down, 1.5f, InStageEditorManager.instance.doorLayerMask, Color.blue, true);
+        RaycastHit2D _hitBottomOfCharDoor = MMDebug.RayCast(_verticalRayOrigin, Vector2.down, 1.5f, InStageEditorManager.instance.doorLayerMask, Color.blue, true);
         //TopMiddle
-        _hitTopOfCharDoor = MMDebug.RayCast(_lerp, Vector2.up, 1.5f, InStageEditorManager.instance.doorLayerMask, Color.green, true);
+        RaycastHit2D _hitTopOfCharDoor = MMDebug.RayCast(_verticalRayOrigin, Vector2.up, 1.5f, InStageEditorManager.instance.doorLayerMask, Color.green, true);
 
         // A door layer hit within 1.5 units on any side, or an overlapping Door trigger, sends the
         // piece back to where the current press began and reruns the manager's mouse-up handling.
@@ -507,22 +494,18 @@ public class PlatformEditorItem : MonoBehaviour
         Vector2 _raycastsStartPositionLeft = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 _raycastsStartPositionRight = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
-        RaycastHit2D _hitLeftOfChar = new RaycastHit2D();
-        RaycastHit2D _hitRightOfChar = new RaycastHit2D();
-        RaycastHit2D _hitBottomOfChar = new RaycastHit2D();
-        RaycastHit2D _hitTopOfChar = new RaycastHit2D();
 
-        Vector2 _lerp = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
-        Vector2 _lerpGround = Vector2.Lerp(_raycastsStartPositionBottom, _raycastsStartPositionTop, 0.5f);
+        Vector2 _verticalRayOrigin = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
+        Vector2 _sideRayOrigin = Vector2.Lerp(_raycastsStartPositionBottom, _raycastsStartPositionTop, 0.5f);
 
         //Left
-        _hitLeftOfChar = MMDebug.RayCast(_lerpGround, 1 * Vector2.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+        RaycastHit2D _hitLeftOfChar = MMDebug.RayCast(_sideRayOrigin, Vector2.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
         //Right
-        _hitRightOfChar = MMDebug.RayCast(_lerpGround, -1 * Vector2.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+        RaycastHit2D _hitRightOfChar = MMDebug.RayCast(_sideRayOrigin, -Vector2.right, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
         //DownMiddle
-        _hitBottomOfChar = MMDebug.RayCast(_lerp, -Vector2.up, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
+        RaycastHit2D _hitBottomOfChar = MMDebug.RayCast(_verticalRayOrigin, -Vector2.up, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
         //TopMiddle
-        _hitTopOfChar = MMDebug.RayCast(_lerp, Vector2.up, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
+        RaycastHit2D _hitTopOfChar = MMDebug.RayCast(_verticalRayOrigin, Vector2.up, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
 
         if (_hitLeftOfChar.distance > 0 || _hitRightOfChar.distance > 0 || _hitTopOfChar.distance > 0 || _hitBottomOfChar.distance > 0)
         {
@@ -542,43 +525,35 @@ public class PlatformEditorItem : MonoBehaviour
                 // GetComponent returns null otherwise.
                 PlatformEditorItem tempPlatform = _hitBottomOfChar.collider.gameObject.GetComponent<PlatformEditorItem>();
 
-                if (tempPlatform.GetComponent<PlatformEditorItem>().m_Face == StageEditorPlatformFace.MiddleLeft
-                    || tempPlatform.GetComponent<PlatformEditorItem>().m_Face == StageEditorPlatformFace.BottomLeft)
+                if (tempPlatform.m_Face == StageEditorPlatformFace.MiddleLeft
+                    || tempPlatform.m_Face == StageEditorPlatformFace.BottomLeft)
                 {
-                    {
-                        m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_TopLeftSprite;
-                        m_Face = StageEditorPlatformFace.TopLeft;
-                    }
+                    m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_TopLeftSprite;
+                    m_Face = StageEditorPlatformFace.TopLeft;
 
                 }
-                else if (tempPlatform.GetComponent<PlatformEditorItem>().m_Face == StageEditorPlatformFace.MiddleRight
-                    || tempPlatform.GetComponent<PlatformEditorItem>().m_Face == StageEditorPlatformFace.BottomRight)
+                else if (tempPlatform.m_Face == StageEditorPlatformFace.MiddleRight
+                    || tempPlatform.m_Face == StageEditorPlatformFace.BottomRight)
                 {
-                    {
-                        m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_TopRightSprite;
-                        m_Face = StageEditorPlatformFace.TopRight;
-                    }
+                    m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_TopRightSprite;
+                    m_Face = StageEditorPlatformFace.TopRight;
                 }
             }
             else if (top && !right && !left && !bottom)
             {
                 PlatformEditorItem tempPlatform = _hitTopOfChar.collider.gameObject.GetComponent<PlatformEditorItem>();
-                if (tempPlatform.GetComponent<PlatformEditorItem>().m_Face == StageEditorPlatformFace.MiddleLeft
-                    || tempPlatform.GetComponent<PlatformEditorItem>().m_Face == StageEditorPlatformFace.TopLeft)
+                if (tempPlatform.m_Face == StageEditorPlatformFace.MiddleLeft
+                    || tempPlatform.m_Face == StageEditorPlatformFace.TopLeft)
                 {
-                    {
-                        m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_BottomLeftSprite;
-                        m_Face = StageEditorPlatformFace.BottomLeft;
-                    }
+                    m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_BottomLeftSprite;
+                    m_Face = StageEditorPlatformFace.BottomLeft;
 
                 }
-                else if (tempPlatform.GetComponent<PlatformEditorItem>().m_Face == StageEditorPlatformFace.MiddleRight
-                    || tempPlatform.GetComponent<PlatformEditorItem>().m_Face == StageEditorPlatformFace.TopRight)
+                else if (tempPlatform.m_Face == StageEditorPlatformFace.MiddleRight
+                    || tempPlatform.m_Face == StageEditorPlatformFace.TopRight)
                 {
-                    {
-                        m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_BottomRightSprite;
-                        m_Face = StageEditorPlatformFace.BottomRight;
-                    }
+                    m_Render.sprite = InStageEditorManager.instance.m_PlatformDetect.m_BottomRightSprite;
+                    m_Face = StageEditorPlatformFace.BottomRight;
                 }
             }
         }
@@ -602,22 +577,18 @@ public class PlatformEditorItem : MonoBehaviour
         Vector2 _raycastsStartPositionLeft = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 _raycastsStartPositionRight = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
-        RaycastHit2D _hitLeftOfChar = new RaycastHit2D();
-        RaycastHit2D _hitRightOfChar = new RaycastHit2D();
-        RaycastHit2D _hitBottomOfChar = new RaycastHit2D();
-        RaycastHit2D _hitTopOfChar = new RaycastHit2D();
 
-        Vector2 _lerp = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
-        Vector2 _lerpGround = Vector2.Lerp(_raycastsStartPositionBottom, _raycastsStartPositionTop, 0.5f);
+        Vector2 _verticalRayOrigin = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
+        Vector2 _sideRayOrigin = Vector2.Lerp(_raycastsStartPositionBottom, _raycastsStartPositionTop, 0.5f);
 
         //Left
-        _hitLeftOfChar = MMDebug.RayCast(_lerpGround, 1 * Vector2.right, 1.5f, InStageEditorManager.instance.m_WaterDetect.m_LayerMask, Color.cyan, true);
+        RaycastHit2D _hitLeftOfChar = MMDebug.RayCast(_sideRayOrigin, Vector2.right, 1.5f, InStageEditorManager.instance.m_WaterDetect.m_LayerMask, Color.cyan, true);
         //Right
-        _hitRightOfChar = MMDebug.RayCast(_lerpGround, -1 * Vector2.right, 1.5f, InStageEditorManager.instance.m_WaterDetect.m_LayerMask, Color.cyan, true);
+        RaycastHit2D _hitRightOfChar = MMDebug.RayCast(_sideRayOrigin, -Vector2.right, 1.5f, InStageEditorManager.instance.m_WaterDetect.m_LayerMask, Color.cyan, true);
         //DownMiddle
-        _hitBottomOfChar = MMDebug.RayCast(_lerp, -Vector2.up, 1.5f, InStageEditorManager.instance.m_WaterDetect.m_LayerMask, Color.blue, true);
+        RaycastHit2D _hitBottomOfChar = MMDebug.RayCast(_verticalRayOrigin, -Vector2.up, 1.5f, InStageEditorManager.instance.m_WaterDetect.m_LayerMask, Color.blue, true);
         //TopMiddle
-        _hitTopOfChar = MMDebug.RayCast(_lerp, Vector2.up, 1.5f, InStageEditorManager.instance.m_WaterDetect.m_LayerMask, Color.green, true);
+        RaycastHit2D _hitTopOfChar = MMDebug.RayCast(_verticalRayOrigin, Vector2.up, 1.5f, InStageEditorManager.instance.m_WaterDetect.m_LayerMask, Color.green, true);
 
         // Uses the same sprite table as the platform pass, but with m_WaterDetect. The child
         // particle objects are on exactly when there is no water above. With no neighbours at all,
@@ -968,11 +939,11 @@ public class PlatformEditorItem : MonoBehaviour
                 var tempColor = InStageEditorManager.instance.SelectedObject.color;
                 if (InStageEditorManager.instance.SelectedObjectItem.m_CanChangeColor)
                 {
-                    InStageEditorManager.instance.SelectedObject.color = new Color(tempColor.r, tempColor.g, tempColor.b, 1f); ;
+                    InStageEditorManager.instance.SelectedObject.color = new Color(tempColor.r, tempColor.g, tempColor.b, 1f);
                 }
                 else
                 {
-                    InStageEditorManager.instance.SelectedObject.color = new Color(1f, 1f, 1f, 1f); ;
+                    InStageEditorManager.instance.SelectedObject.color = new Color(1f, 1f, 1f, 1f);
                 }
 
             }
@@ -1046,22 +1017,18 @@ public class PlatformEditorItem : MonoBehaviour
             Vector2 _raycastsStartPositionLeft = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
             Vector2 _raycastsStartPositionRight = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
-            RaycastHit2D _hitLeftOfChar = new RaycastHit2D();
-            RaycastHit2D _hitRightOfChar = new RaycastHit2D();
-            RaycastHit2D _hitBottomOfChar = new RaycastHit2D();
-            RaycastHit2D _hitTopOfChar = new RaycastHit2D();
 
-            Vector2 _lerp = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
-            Vector2 _lerpGround = Vector2.Lerp(_raycastsStartPositionBottom, _raycastsStartPositionTop, 0.5f);
+            Vector2 _verticalRayOrigin = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
+            Vector2 _sideRayOrigin = Vector2.Lerp(_raycastsStartPositionBottom, _raycastsStartPositionTop, 0.5f);
 
             //Left
-            _hitLeftOfChar = MMDebug.RayCast(_lerpGround, 1 * Vector2.right, 1f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+            RaycastHit2D _hitLeftOfChar = MMDebug.RayCast(_sideRayOrigin, Vector2.right, 1f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
             //Right
-            _hitRightOfChar = MMDebug.RayCast(_lerpGround, -1 * Vector2.right, 1f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
+            RaycastHit2D _hitRightOfChar = MMDebug.RayCast(_sideRayOrigin, -Vector2.right, 1f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.cyan, true);
             //DownMiddle
-            _hitBottomOfChar = MMDebug.RayCast(_lerp, -Vector2.up, 1f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
+            RaycastHit2D _hitBottomOfChar = MMDebug.RayCast(_verticalRayOrigin, -Vector2.up, 1f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
             //TopMiddle
-            _hitTopOfChar = MMDebug.RayCast(_lerp, Vector2.up, 1f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
+            RaycastHit2D _hitTopOfChar = MMDebug.RayCast(_verticalRayOrigin, Vector2.up, 1f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
 
             if (_hitLeftOfChar.distance > 0 || _hitRightOfChar.distance > 0 || _hitTopOfChar.distance > 0 || _hitBottomOfChar.distance > 0)
             {
