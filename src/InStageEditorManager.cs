@@ -194,7 +194,7 @@ public class InStageEditorManager : MonoBehaviour {
                     // These two trap IDs get no button in the trap bar.
                     if (thePlatformList[i].m_ID != "TPlatformFalling" && thePlatformList[i].m_ID != "TRotatingSwitchGear")
                     {
-                        GameObject theUIobj = Instantiate(thePlatformList[i].m_UIPrefab, InstantiateUITransform.position, thePlatformList[i].m_UIPrefab.transform.rotation) as GameObject;
+                        GameObject theUIobj = Instantiate(thePlatformList[i].m_UIPrefab, InstantiateUITransform.position, thePlatformList[i].m_UIPrefab.transform.rotation);
                         UIObject newUIobj = new UIObject();
                         newUIobj.ItemID = thePlatformList[i].m_ID;
                         newUIobj.ItemObject = theUIobj;
@@ -258,9 +258,6 @@ public class InStageEditorManager : MonoBehaviour {
 
     void RefreshOnMouseDown()
     {
-        Vector2 mouseWorldPosition;
-        mouseWorldPosition = m_MainCamera.ScreenToWorldPoint(Input.mousePosition);
-
         //if mouse not clicking anything , deselect all UI
         Ray raypoint = m_MainCamera.ScreenPointToRay(Input.mousePosition);
         RaycastHit2D hitinfo = Physics2D.GetRayIntersection(raypoint, Mathf.Infinity);
@@ -406,12 +403,12 @@ public class InStageEditorManager : MonoBehaviour {
        // The publish flag travels through SavePlayerDungeonParameter. The coroutine reads it only
        // after its 0.5 s wait, so a second call inside that window decides the branch for both
        // calls.
-       StartCoroutine("SaveplayerDungeon");
+       StartCoroutine("savePlayerDungeon");
 
 
     }
 
-    IEnumerator SaveplayerDungeon()
+    IEnumerator savePlayerDungeon()
     {
         LoadingManager.instance.StartLoading();
         // The delete control is hidden before the snapshot and reload, so it does not stay on a
@@ -480,8 +477,6 @@ public class InStageEditorManager : MonoBehaviour {
             m_UIPosition = UIPosition.OnMenu;
             m_GameMode = GameMode.EditMode;
         }
-
-        string dataString = StageEditorManager.instance.SaveStageDataToString(theData);
 
         MainMenuManager.instance.m_UI.m_PlayerDungeonTestChancePanel.SetActive(false);
     }
@@ -557,7 +552,7 @@ public class InStageEditorManager : MonoBehaviour {
         WWWForm form = new WWWForm();
         form.AddField("id", bw_GameManager.instance.GetUserID());
         // The upload sends the stored published data read back from the manager, not the snapshot
-        // taken in SaveplayerDungeon.
+        // taken in savePlayerDungeon.
         form.AddField("dungeonData", StageEditorManager.instance.SaveStageDataToString(StageEditorManager.instance.GetPlayerPublishedData()));
 
         var download = new WWW(url, form);
@@ -583,7 +578,7 @@ public class InStageEditorManager : MonoBehaviour {
 
     public void LoadPlayerDungeon(bool published,bool Switch)
     {
-        CustomStageData theData = new CustomStageData();
+        CustomStageData theData;
         if(published)
         {
              theData = StageEditorManager.instance.GetPlayerPublishedData();
@@ -611,7 +606,7 @@ public class InStageEditorManager : MonoBehaviour {
             PlatformItem thePlatformItem = StageEditorManager.instance.GetPlatformByIndex(theData.m_PlatformData[i].m_PrefabIndex);
             // Only X and Y are stored, so every loaded piece is placed at z -10 and starts with
             // identity rotation until Z rotation is applied below.
-            GameObject spawnedPlatformObj = Instantiate(thePlatformItem.m_Prefab, new Vector3(theData.m_PlatformData[i].m_PositionX, theData.m_PlatformData[i].m_positionY, -10.0f), Quaternion.identity) as GameObject; ;
+            GameObject spawnedPlatformObj = Instantiate(thePlatformItem.m_Prefab, new Vector3(theData.m_PlatformData[i].m_PositionX, theData.m_PlatformData[i].m_positionY, -10.0f), Quaternion.identity);
             PlatformEditorItem spawnedPlatformItem = spawnedPlatformObj.GetComponent<PlatformEditorItem>();
             SpriteRenderer spawnedPlatformRenderer = spawnedPlatformItem.GetComponent<SpriteRenderer>();
             // Both axes take the saved X scale. ScaleUp and ScaleDown multiply localScale by one
@@ -619,7 +614,7 @@ public class InStageEditorManager : MonoBehaviour {
             Vector2 theScale = new Vector2(theData.m_PlatformData[i].m_ScaleX, theData.m_PlatformData[i].m_ScaleX);
 
             // The item ID is the last three characters of the saved ID. SaveCustomData and
-            // SaveplayerDungeon write the ID as item type + item ID, and RegisterPlatform formats
+            // savePlayerDungeon write the ID as item type + item ID, and RegisterPlatform formats
             // item IDs with "{0:000}", so they are always three digits. For example,
             // "TPlatformFalling" + "042" is saved as "TPlatformFalling042" and restored as "042".
             spawnedPlatformItem.m_ItemID = theData.m_PlatformData[i].m_ID.Substring(theData.m_PlatformData[i].m_ID.Length - 3);
@@ -1001,8 +996,7 @@ public class InStageEditorManager : MonoBehaviour {
     public void ChangeZDepth(string value)
     {
         // The text must be an integer. int.Parse throws a FormatException otherwise.
-        int theInt = int.Parse(value);
-        SelectedObject.sortingOrder = theInt;
+        SelectedObject.sortingOrder = int.Parse(value);
     }
 
     /// <summary>
@@ -1158,12 +1152,12 @@ public class InStageEditorManager : MonoBehaviour {
         // "{0:000}" pads them, so 7 becomes "007" and 998 stays "998".
         int retVal = Random.Range(1, 999);
 
-        bool hasSameChanges = false;
+        bool hasSameID = false;
 
         // A new type group holds no items yet, so any drawn value is accepted without checking.
         if (m_PlatformList.Count == 0 || !hasTheType)
         {
-            hasSameChanges = false;
+            hasSameID = false;
         }
         else
         {
@@ -1174,14 +1168,14 @@ public class InStageEditorManager : MonoBehaviour {
             {
                 if (int.Parse(m_PlatformList[theTypeIndex].m_Platform[i].m_ItemID) == retVal)
                 {
-                    hasSameChanges = true;
+                    hasSameID = true;
                 }
             }
         }
         
 
         // On a clash it draws again by recursion until it finds a value not used in that group.
-        if (hasSameChanges)
+        if (hasSameID)
         {
             return GenerateID(hasTheType, theTypeIndex);
         }
@@ -1207,7 +1201,7 @@ public class InStageEditorManager : MonoBehaviour {
         // Reached from the has-data panel, which Awake shows only when the ID list is not null.
         for (int i = 0; i < ExistingCustomStageIds.Length; i++)
         {
-            StageEditorLoadStagebtn customData = Instantiate(m_ControlUI.m_StartUI.StageLoadDataItemPrefab) as StageEditorLoadStagebtn;
+            StageEditorLoadStagebtn customData = Instantiate(m_ControlUI.m_StartUI.StageLoadDataItemPrefab);
             customData.transform.SetParent(m_ControlUI.m_StartUI.StartScreenLoadDataitemParent, false);
             customData.Init(ExistingCustomStageIds[i], StageEditorManager.instance.GetCustomStageNameByID(ExistingCustomStageIds[i]));
         }
