@@ -41,7 +41,7 @@ public class EditorTests {
     Call("InStageEditorManager.SwitchPlayback");
   }
 
-  [Fact] public void Job8_TrapShopBuysWithGoldThenGems() {
+  [Fact] public void TrapShopBuysWithGoldThenGems() {
     Player();
     Call("TrapShopItem#1.Selectitem");
     Assert.Equal("TFly", Play.Text("m_SelectedTrapName"));
@@ -65,7 +65,7 @@ public class EditorTests {
     Assert.True(Play.NoExceptions(), Play.Log.ToString());
   }
 
-  [Fact] public void Job9_OptionsToggleMixerIconsAndSavedState() {
+  [Fact] public void OptionsToggleMixerIconsAndSavedState() {
     Player();
     OptionManager om = Play.Get<OptionManager>();
     float v;
@@ -89,7 +89,7 @@ public class EditorTests {
     Assert.False(Play.Data.GetSFXState());
   }
 
-  [Fact] public void Job12_EditDungeonFromDraftThenPublishAfterTwoTests() {
+  [Fact] public void EditDungeonFromDraftThenPublishAfterTwoTests() {
     Player();
     CustomStageData draft = Sem.GetPlayerUnpublishedData();
     CustomStagePlatformData extra = draft.m_PlatformData[0];
@@ -148,7 +148,7 @@ public class EditorTests {
     Assert.True(Play.NoExceptions(), Play.Log.ToString());
   }
 
-  [Fact] public void Job12_CancelSavesDraftAndReloadsPublished() {
+  [Fact] public void CancelSavesDraftAndReloadsPublished() {
     EditPlayerDungeon();
     string published = PlayerPrefs.GetString("PlayerDungeonPublished");
     Drop("Platform", 0f, 0f);
@@ -176,7 +176,7 @@ public class EditorTests {
     Assert.Equal(5.12f, moving.m_Handles[1].localPosition.x, 1);
   }
 
-  [Fact] public void Job13_CustomStageNewSaveAutosaveLoad() {
+  [Fact] public void CustomStageNewSaveAutosaveLoad() {
     StageEditor();
     Assert.True(Play.Active("StartScreenNoDataPanel"));
     Play.Run("call InStageEditorManager.OpenStartChangeStageNamePanel");

@@ -43,7 +43,7 @@ namespace Tests
 
         static GameManager GM { get { return Play.Get<GameManager>(); } }
 
-        // Job 14: a campaign raid by a returning player with Steam on.
+        // A campaign raid by a returning player with Steam on.
         [Fact]
         public void DungeonRaid()
         {
@@ -112,7 +112,7 @@ namespace Tests
 
         static PinDigits Btn(int d) { return (PinDigits)Commands.Find(Digit(d)); }
 
-        // Job 15: code 2-7-4 with two picks left; a wrong guess, a right one, the reset offer, then the lock opens.
+        // Code 2-7-4 with two picks left; a wrong guess, a right one, the reset offer, then the lock opens.
         [Fact]
         public void KeyPin()
         {
@@ -194,7 +194,7 @@ namespace Tests
             return Tiles().Single(t => Mathf.Abs(t.transform.position.x - x) < 0.01f && Mathf.Abs(t.transform.position.y - y) < 0.01f);
         }
 
-        // Job 16: player B raids player A's published starter dungeon on one server; A later takes revenge.
+        // Player B raids player A's published starter dungeon on one server; A later takes revenge.
         [Fact]
         public void PVPRaid()
         {
@@ -246,7 +246,7 @@ namespace Tests
             Assert.True(Play.NoExceptions(), Play.Log.ToString());
         }
 
-        // Job 17: a raid that fills the XP bar opens the level-up panel, which counts up, then claims.
+        // A raid that fills the XP bar opens the level-up panel, which counts up, then claims.
         [Fact]
         public void LevelUpPanel()
         {
@@ -323,7 +323,7 @@ namespace Tests
             Assert.Equal(2500, Play.Data.GetGolds());
         }
 
-        // Job 18: the tutorial raid's prompts and its free key picks, then on to the menu (the menu tutorial's
+        // The tutorial raid's prompts and its free key picks, then on to the menu (the menu tutorial's
         // steps are MenuTests.MenuTutorialPromptsAndDragTrapArrow).
         [Fact]
         public void TutorialRaid()
@@ -463,7 +463,7 @@ namespace Tests
             Assert.True(Play.NoExceptions(), Play.Log.ToString());
         }
 
-        // Job 19: the level objects of the Dungeon scene acting on the character.
+        // The level objects of the Dungeon scene acting on the character.
         [Fact]
         public void LevelObjects()
         {
@@ -530,7 +530,7 @@ namespace Tests
             Assert.True(Play.NoExceptions(), Play.Log.ToString());
         }
 
-        // Job 20: the key-spent popup, the loading screen and a purchase notice that hides itself.
+        // The key-spent popup, the loading screen and a purchase notice that hides itself.
         [Fact]
         public void Notifications()
         {
