@@ -58,7 +58,6 @@ public class PVPPlatformItem : MonoBehaviour
         Vector2 left = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 right = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
-
         // Both ray origins end up at the collider centre, because the tolerance is added at the
         // bottom and taken off at the top. For example, yMin 0, yMax 1 and tolerance 0.1 give 0.1
         // and 0.9, whose midpoint is 0.5.
@@ -290,8 +289,6 @@ public class PVPPlatformItem : MonoBehaviour
         Vector2 left = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 right = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
-
-
         Vector2 verticalRayOrigin = Vector2.Lerp(left, right, 0.5f);
         Vector2 sideRayOrigin = Vector2.Lerp(leftBottom, top, 0.5f);
 
@@ -436,7 +433,6 @@ public class PVPPlatformItem : MonoBehaviour
         Vector2 top = new Vector2(_rayBoundsRectangle.center.x, _rayBoundsRectangle.yMax - PVPDungeonBuilder.instance.m_PlatformDetect._obstacleHeightTolerance);
         Vector2 left = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 right = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
-
 
         Vector2 verticalRayOrigin = Vector2.Lerp(left, right, 0.5f);
         Vector2 sideRayOrigin = Vector2.Lerp(leftBottom, top, 0.5f);

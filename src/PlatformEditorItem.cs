@@ -154,7 +154,6 @@ public class PlatformEditorItem : MonoBehaviour
         Vector2 _raycastsStartPositionLeft = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 _raycastsStartPositionRight = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
-
         Vector2 _verticalRayOrigin = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
         // Both ray origins end up at the bounds centre. The tolerance is added at the bottom and
         // taken off at the top, so the midpoint does not move. For example, bounds y from 0 to
@@ -318,7 +317,6 @@ public class PlatformEditorItem : MonoBehaviour
         Vector2 _raycastsStartPositionLeft = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 _raycastsStartPositionRight = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
-
         Vector2 _verticalRayOrigin = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
         Vector2 _sideRayOrigin = Vector2.Lerp(_raycastsStartPositionBottom, _raycastsStartPositionTop, 0.5f);
 
@@ -330,8 +328,6 @@ public class PlatformEditorItem : MonoBehaviour
         RaycastHit2D _hitBottomOfChar = MMDebug.RayCast(_verticalRayOrigin, Vector2.down, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.blue, true);
         //TopMiddle
         RaycastHit2D _hitTopOfChar = MMDebug.RayCast(_verticalRayOrigin, Vector2.up, 1.5f, InStageEditorManager.instance.m_PlatformDetect.m_LayerMask, Color.green, true);
-
-
 
         //Left
         RaycastHit2D _hitLeftOfCharDoor = MMDebug.RayCast(_sideRayOrigin, Vector2.right, 1.5f, InStageEditorManager.instance.doorLayerMask, Color.cyan, true);
@@ -494,7 +490,6 @@ public class PlatformEditorItem : MonoBehaviour
         Vector2 _raycastsStartPositionLeft = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 _raycastsStartPositionRight = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
 
-
         Vector2 _verticalRayOrigin = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
         Vector2 _sideRayOrigin = Vector2.Lerp(_raycastsStartPositionBottom, _raycastsStartPositionTop, 0.5f);
 
@@ -576,7 +571,6 @@ public class PlatformEditorItem : MonoBehaviour
 
         Vector2 _raycastsStartPositionLeft = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
         Vector2 _raycastsStartPositionRight = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
-
 
         Vector2 _verticalRayOrigin = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
         Vector2 _sideRayOrigin = Vector2.Lerp(_raycastsStartPositionBottom, _raycastsStartPositionTop, 0.5f);
@@ -1016,7 +1010,6 @@ public class PlatformEditorItem : MonoBehaviour
 
             Vector2 _raycastsStartPositionLeft = new Vector2(_rayBoundsRectangle.xMin, _rayBoundsRectangle.center.y);
             Vector2 _raycastsStartPositionRight = new Vector2(_rayBoundsRectangle.xMax, _rayBoundsRectangle.center.y);
-
 
             Vector2 _verticalRayOrigin = Vector2.Lerp(_raycastsStartPositionLeft, _raycastsStartPositionRight, 0.5f);
             Vector2 _sideRayOrigin = Vector2.Lerp(_raycastsStartPositionBottom, _raycastsStartPositionTop, 0.5f);
