@@ -183,13 +183,13 @@ public class MainMenuManager : MonoBehaviour {
 
     IEnumerator RegisterMe() {
         string url = bw_GameManager.instance.m_Domain + "action=registerMe";
-        // A WWW sends its request when made, so the plain one is made only without Steam.
-        WWW download = SteamManager.Initialized ? null : new WWW(url);
+        WWW download;
         if (SteamManager.Initialized) {
             WWWForm form = new WWWForm();
             form.AddField("name", Steamworks.SteamFriends.GetPersonaName());
             download = new WWW(url, form);
         }
+        else download = new WWW(url);
         yield return download;
 
         if (!string.IsNullOrEmpty(download.error)) {
