@@ -188,20 +188,13 @@ public class PVPDungeonBuilder : MonoBehaviour {
 
     public void FindTarget()
     {
-        // Costs 100 gold per search. ReduceGold reports whether the player could pay; before the
-        // menu tutorial is complete no search starts below, so no gold is taken.
-        bool enough = !bw_GameManager.instance.GetMenuTutorialComplete() || bw_GameManager.instance.ReduceGold(100);
-        if(enough){
+        // Costs 100 gold per search. ReduceGold reports whether the player could pay; it is not
+        // called before the menu tutorial is complete, so no gold is taken then.
+        if(bw_GameManager.instance.GetMenuTutorialComplete() && bw_GameManager.instance.ReduceGold(100)){
             //find pvp target to start
-            if(bw_GameManager.instance.GetMenuTutorialComplete()){
-                quanenex.SoundManager.instance.PlayOneShot(quanenex.SoundManager.instance.m_OKBtn);
-            	// Started by name, so the string must match the coroutine's method name.
-            	StartCoroutine("findTarget");
-            }
-            else{
-                quanenex.SoundManager.instance.PlayOneShot(quanenex.SoundManager.instance.m_CancelBtn);
-            }
-
+            quanenex.SoundManager.instance.PlayOneShot(quanenex.SoundManager.instance.m_OKBtn);
+            // Started by name, so the string must match the coroutine's method name.
+            StartCoroutine("findTarget");
         }
         else{
             quanenex.SoundManager.instance.PlayOneShot(quanenex.SoundManager.instance.m_CancelBtn);
