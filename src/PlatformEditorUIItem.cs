@@ -117,16 +117,17 @@ public class PlatformEditorUIItem : MonoBehaviour, IBeginDragHandler, IDragHandl
         if (InStageEditorManager.instance.m_GameMode == GameMode.PlayMode) {
             return;
         }
+        bool isTrap = StageEditorManager.instance.GetPlatformByIndex(m_PlatformIndex).m_Group == PlatformGroup.Trap || StageEditorManager.instance.GetPlatformByIndex(m_PlatformIndex).m_Group == PlatformGroup.TrapFreeMove;
         // Only a trap takes one from its stock (never below zero, so a trap with no stock, which
         // was not placed, keeps zero).
-        if (StageEditorManager.instance.GetPlatformByIndex(m_PlatformIndex).m_Group == PlatformGroup.Trap || StageEditorManager.instance.GetPlatformByIndex(m_PlatformIndex).m_Group == PlatformGroup.TrapFreeMove)
+        if (isTrap)
             bw_GameManager.instance.removeAvailableTrap(StageEditorManager.instance.GetPlatformByIndex(m_PlatformIndex).m_ID);
         InStageEditorManager.instance.SaveUnpublishedDungeonmanually(false);
         InStageEditorManager.instance.RefreshTrapUI();
         
         InStageEditorManager.instance.DraggingObject = false;
 
-        if (StageEditorManager.instance.GetPlatformByIndex(m_PlatformIndex).m_Group == PlatformGroup.Trap || StageEditorManager.instance.GetPlatformByIndex(m_PlatformIndex).m_Group == PlatformGroup.TrapFreeMove) {
+        if (isTrap) {
             // Runs only while both tutorials are incomplete and buying is still disabled. It
             // enables buying and moves the arrow from drag to buy.
             if (bw_GameManager.instance.GetMenuTutorialComplete() == false && bw_GameManager.instance.GetDragTrapTutorialComplete() == false && bw_GameManager.instance.GetTrapBuyEnabled() == false) {
